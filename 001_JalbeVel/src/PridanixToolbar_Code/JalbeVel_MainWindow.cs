@@ -1,0 +1,66 @@
+using System.Drawing;
+using System.Windows.Forms;
+using MessageBox = System.Windows.MessageBox;
+using Tekla.Structures.Geometry3d;
+using Point = Tekla.Structures.Geometry3d.Point;
+using Vector = Tekla.Structures.Geometry3d.Vector;
+using Line = Tekla.Structures.Geometry3d.Line;
+using Tekla.Structures;
+using Tekla.Structures.Model;
+using Tekla.Structures.Model.UI;
+using Tekla.Structures.Plugins;
+using Tekla.Structures.Datatype;
+
+namespace WelriVo
+{
+    [Plugin("PridaNix_Conn")]
+    [PluginUserInterface("WelriVo.JalbeVel_MainWindow")]
+    [SecondaryType(ConnectionBase.SecondaryType.SECONDARYTYPE_MULTIPLE)]
+    [AutoDirectionType(AutoDirectionTypeEnum.AUTODIR_BASIC)]
+    [PositionType(PositionTypeEnum.COLLISION_PLANE)]
+    public class ConnectionX : ConnectionBase
+    {
+        private Model _Model;
+        private Model _model
+        {
+            get => _Model;
+            set => _Model = value;
+        }
+
+        public const string Name = "PridaNix_Conn";
+
+        private ConnectionXData _Data;
+        private ConnectionXData Data
+        {
+            get => _Data;
+            set => _Data = value;
+        }
+
+        public ConnectionX(ConnectionXData data)
+        {
+            _model = new Model();
+            Data = data;
+        }
+
+        public override bool Run()
+        {
+            // 1. Identify Beams
+            Model model = new Model();
+
+            Beam mainBeam = model.SelectModelObject(this.Primary) as Beam;
+
+            // Get all selected secondaries (up to 4)
+            Beam secA = model.SelectModelObject(this.Secondaries[0]) as Beam;
+            Beam secB = (this.Secondaries.Count > 1) ? model.SelectModelObject(this.Secondaries[1]) as Beam : null;
+            Beam secC = (this.Secondaries.Count > 2) ? model.SelectModelObject(this.Secondaries[2]) as Beam : null;
+            Beam secD = (this.Secondaries.Count > 3) ? model.SelectModelObject(this.Secondaries[3]) as Beam : null;
+
+            this.Code = Data.Joint_Code;
+
+            // 2. Build
+            var builder = new ConnectionXBuilder();
+            // Pass all secondaries to the builder
+            return builder.BuildConnection(Data, mainBeam, secA, secB, secC, secD);
+        }
+    }
+}
