@@ -1,0 +1,88 @@
+// Stand-in for Tekla Structures' dialog base (Tekla.Structures.Dialog): a plain WinForms form whose controls are
+// tied to plug-in attributes by name through structuresExtender; Apply() takes the values of those controls.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Tekla.Structures.Dialog
+{
+    public class StructuresExtender
+    {
+        internal readonly Dictionary<object, string> AttributeNames = new Dictionary<object, string>();
+
+        public void SetAttributeName(object control, string name)
+        {
+            if (name == null) AttributeNames.Remove(control);
+            else AttributeNames[control] = name;
+        }
+
+        public void SetAttributeTypeName(object control, string typeName) { }
+
+        public void SetBindPropertyName(object control, string propertyName) { }
+    }
+
+    public class Localization
+    {
+        // Texts are shown as written; the host's translations are not here.
+        public string GetText(string text) => text;
+    }
+
+    public class PluginFormBase : Form
+    {
+        protected StructuresExtender structuresExtender = new StructuresExtender();
+        private readonly Localization localization = new Localization();
+        private readonly Dictionary<string, string> applied = new Dictionary<string, string>();
+
+        public Localization Localization => localization;
+
+        public void Apply()
+        {
+            foreach (var pair in structuresExtender.AttributeNames)
+                if (pair.Key is Control control)
+                    applied[pair.Value] = control.Text;
+        }
+
+        public T GetAttributeValue<T>(Control control) => (T)Convert.ChangeType(control.Text, typeof(T));
+
+        public void SetAttributeValue(Control control, object value)
+        {
+            control.Text = Convert.ToString(value);
+        }
+    }
+
+    public static class ProfileConversion
+    {
+        // Profiles are named in one unit here: the name is the same in every unit.
+        public static bool ConvertFromCurrentUnits(string profile, ref string profileInCurrentUnits)
+        {
+            profileInCurrentUnits = profile;
+            return true;
+        }
+    }
+
+    // The host's progress window: a bar and a Cancel button.
+    public class TeklaProgressBar : Form
+    {
+        private readonly ProgressBar bar = new ProgressBar { Dock = DockStyle.Top };
+        private readonly Button cancelButton = new Button { Text = "Cancel", Dock = DockStyle.Bottom };
+
+        public TeklaProgressBar(string text)
+        {
+            Text = text;
+            Width = 400;
+            Height = 110;
+            Controls.Add(bar);
+            Controls.Add(cancelButton);
+            cancelButton.Click += (sender, args) => CancelClicked?.Invoke(this, args);
+        }
+
+        public event EventHandler CancelClicked;
+
+        public int Value
+        {
+            get => bar.Value;
+            set => bar.Value = value;
+        }
+    }
+}
