@@ -5,7 +5,6 @@ using Tekla.Structures.Geometry3d;
 using System.Windows.Forms;
 using WelriVo.Common;
 using Model = Tekla.Structures.Model;
-using Tekla.Structures.Model.UI;
 using Tekla.Structures;
 using System.Linq;
 
@@ -195,9 +194,9 @@ namespace WelriVo
             siteBoltTemplate.BoltType = BoltGroup.BoltTypeEnum.BOLT_TYPE_SITE;
 
             Part topFusePlate1 = CreateTopFusePlate(beam, true, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, parameters,
-                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, diffTop: diffTop, erectionAid: erectionAid);
+                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, DragCond: diffTop, ErectionAid: erectionAid);
             Part topFusePlate2 = CreateTopFusePlate(beam, false, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, parameters,
-                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, diffTop: diffTop, erectionAid: erectionAid);
+                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, DragCond: diffTop, ErectionAid: erectionAid);
             partIndex.AddPlate(topFusePlate1, PartCategory.TopFusePlate, beamIndex, 0);
             partIndex.AddPlate(topFusePlate2, PartCategory.TopFusePlate, beamIndex, 1);
             
@@ -211,9 +210,9 @@ namespace WelriVo
             Part leftBridgePlate = null;
             if (IsRoofCap)
             {
-                CreateRoofCapPlate(column, beam, beamIsOnRight: true, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, 
+                CreateRoofCapPlate(column, beam, left: true, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, 
                     mpbBtm, parameters, parameters, topExtContAttrib, camDepth, topTopEdge, btmBtmEdge,
-                    siteBoltTemplate, beamIsPrimary: true, beamIndex, beamTopSide, diffTop);
+                    siteBoltTemplate, behind: true, beamIndex, beamTopSide, diffTop);
 
                 Part rcPlate = partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
                 Point fittingCenter = new Point(0, 0, -parameters.T6);
@@ -230,23 +229,23 @@ namespace WelriVo
                 object leftContPlates = CreateExtContinuationPlates(beamIndex, topFusePlate1, true, true, colFlangeWidth, 
                     camDepth, topTopEdge, btmBtmEdge, 
                     topExtContAttrib, siteBoltTemplate, 
-                    narrowPiece, yOffset: -((pitchCount - 1) * btmBtmEdge + topTopEdge + 
-                    parameters.C1 - parameters.C3 + narrowPiece), buOnLeft: true, 
-                    extendTillTop: true, minLength: topCamDepth, wpDirection: 0, diffTop: diffTop);
+                    narrowPiece, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge + 
+                    parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
+                    addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: diffTop);
                 object rightContPlates = CreateExtContinuationPlates(beamIndex, topFusePlate2, false, true, colFlangeWidth, 
                     camDepth, topTopEdge, btmBtmEdge,
                     topExtContAttrib, siteBoltTemplate, 
-                    narrowPiece, yOffset: -((pitchCount - 1) * btmBtmEdge + topTopEdge +
-                    parameters.C1 - parameters.C3 + narrowPiece), buOnLeft: true, 
-                    extendTillTop: true, minLength: topCamDepth, wpDirection: 0, diffTop: diffTop);
+                    narrowPiece, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge +
+                    parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
+                    addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: diffTop);
                 workPlaneTool.RestorePlane();
 
                 leftBridgePlate = CreateBridgePlate(beamIndex, column, true, parameters, bridgeAttributes, data.DF_Chamf, beamTopSide,
                     topWebExt, beamByTopPlateIP, topBtmFlgInt.Offset(-chamferTol), topBtmFlgExt.Offset(-chamferTol),
-                    topShearTab1, topShearTab2, castellatedCS: false);
+                    topShearTab1, topShearTab2, reverseWeldDir: false);
                 Part rightBridgePlate = CreateBridgePlate(beamIndex, column, false, parameters, bridgeAttributes, data.DF_Chamf, beamTopSide,
                     btmWebBeamExt, beamByBtmPlateOS, topBtmFlgExt.Offset(-chamferTol), topBtmFlgInt.Offset(-chamferTol),
-                    topShearTab1, topShearTab2, castellatedCS:false);
+                    topShearTab1, topShearTab2, reverseWeldDir: false);
             }
             workPlaneTool.SetPlane(bottomCutCS);
             //  ------------------------------------------------------------- \
@@ -261,21 +260,21 @@ namespace WelriVo
             var btmExtContAttrib = data.GetPartAttributes(beamIndex, PartCategory.BtmExtContPlate);
             object leftBtmContPlates = CreateExtContinuationPlates(beamIndex, firstPipeShearTab, true, false, colFlangeWidth, camDepth,
                 topTopEdge, btmBtmEdge, btmExtContAttrib, btmBoltTemplate,
-                narrowPiece, yOffset: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + narrowPiece), 
-                buOnLeft: true, extendTillTop: true, minLength: btmCamDepth, wpDirection: 0, diffTop: false);
+                narrowPiece, weldEndHoldback: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + narrowPiece), 
+                createWeld: true, addNewPlate: true, heightc: btmCamDepth, beam1weldEndHoldback: 0, DragCond: false);
             object rightBtmContPlates = 
                 CreateExtContinuationPlates(beamIndex, firstPipeShearTab, false, false, colFlangeWidth, camDepth,
                 topTopEdge, btmBtmEdge, btmExtContAttrib, btmBoltTemplate, narrowPiece, 
-                yOffset: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + narrowPiece), buOnLeft: true, 
-                extendTillTop: true, minLength: btmCamDepth, wpDirection: 0, diffTop: false);
+                weldEndHoldback: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
+                addNewPlate: true, heightc: btmCamDepth, beam1weldEndHoldback: 0, DragCond: false);
             workPlaneTool.RestorePlane();
 
             Part leftButtBridgePlate = CreateBridgePlate(beamIndex, column, true, parameters,
                 bridgeAttributes, data.DF_Chamf, beamBtmSide, topWebExt, beamByTopPlateIP,
-                topBtmFlgExt.Offset(-chamferTol), topBtmFlgInt.Offset(-chamferTol), topShearTab1, topShearTab2, castellatedCS: false);
+                topBtmFlgExt.Offset(-chamferTol), topBtmFlgInt.Offset(-chamferTol), topShearTab1, topShearTab2, reverseWeldDir: false);
             Part rightButtBridgePlate = CreateBridgePlate(beamIndex, column, false, parameters,
                 bridgeAttributes, data.DF_Chamf, beamBtmSide, btmWebBeamExt, beamByBtmPlateOS,
-                topBtmFlgInt.Offset(-chamferTol), topBtmFlgExt.Offset(-chamferTol), topShearTab1, topShearTab2, castellatedCS: false);
+                topBtmFlgInt.Offset(-chamferTol), topBtmFlgExt.Offset(-chamferTol), topShearTab1, topShearTab2, reverseWeldDir: false);
 
             //  ------------------------ ShearTab 1 -----------------------
             Point temp = 0.5 * new Vector(FlgCorner3 + FlgCorner2);

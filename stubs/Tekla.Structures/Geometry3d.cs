@@ -45,6 +45,12 @@ namespace Tekla.Structures.Geometry3d
             return length;
         }
 
+        public double GetAngleBetween(Vector v)
+        {
+            var l = GetLength() * v.GetLength();
+            return l == 0 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, Dot(v) / l)));
+        }
+
         public Vector GetNormal()
         {
             var v = new Vector(this);
@@ -106,9 +112,93 @@ namespace Tekla.Structures.Geometry3d
         }
     }
 
+    public class GeometricPlane
+    {
+        public Point Origin;
+        public Vector Normal;
+
+        public GeometricPlane() : this(new Point(), new Vector(0, 0, 1)) { }
+        public GeometricPlane(Point origin, Vector normal) { Origin = origin; Normal = normal; }
+        public GeometricPlane(Point origin, Vector axisX, Vector axisY) : this(origin, axisX.Cross(axisY)) { }
+        public GeometricPlane(CoordinateSystem system) : this(system.Origin, system.AxisX, system.AxisY) { }
+
+        public Vector GetNormal() => Normal.GetNormal();
+    }
+
+    public class AABB
+    {
+        public Point MinPoint, MaxPoint;
+
+        public AABB() { MinPoint = new Point(); MaxPoint = new Point(); }
+        public AABB(Point minPoint, Point maxPoint) { MinPoint = minPoint; MaxPoint = maxPoint; }
+
+        public Point GetCenterPoint() => (MinPoint + MaxPoint) * 0.5;
+    }
+
+    // Where lines and planes meet; null where nothing meets (parallel).
+    public static class Intersection
+    {
+        private const double Epsilon = 1e-9;
+
+        public static Point LineToPlane(Line line, GeometricPlane plane)
+        {
+            if (line == null || plane == null)
+                return null;
+            var n = plane.Normal.GetNormal();
+            var d = line.Direction.GetNormal();
+            var dn = d.Dot(n);
+            if (Math.Abs(dn) < Epsilon)
+                return null;
+            return line.Origin + d * (new Vector(plane.Origin - line.Origin).Dot(n) / dn);
+        }
+
+        public static Point LineSegmentToPlane(LineSegment segment, GeometricPlane plane)
+        {
+            var p = LineToPlane(new Line(segment), plane);
+            return p != null && Distance.PointToLineSegment(p, segment) < 1e-6 ? p : null;
+        }
+
+        public static Line PlaneToPlane(GeometricPlane plane1, GeometricPlane plane2)
+        {
+            if (plane1 == null || plane2 == null)
+                return null;
+            var n1 = plane1.Normal.GetNormal();
+            var n2 = plane2.Normal.GetNormal();
+            var direction = n1.Cross(n2);
+            var l2 = direction.Dot(direction);
+            if (l2 < Epsilon)
+                return null;
+            double d1 = n1.Dot(new Vector(plane1.Origin)), d2 = n2.Dot(new Vector(plane2.Origin));
+            var origin = (n2.Cross(direction) * d1 + direction.Cross(n1) * d2) * (1 / l2);
+            return new Line(origin, direction.GetNormal());
+        }
+
+        // The shortest segment between two lines, from the first to the second.
+        public static LineSegment LineToLine(Line line1, Line line2)
+        {
+            var d1 = line1.Direction.GetNormal();
+            var d2 = line2.Direction.GetNormal();
+            var w = new Vector(line1.Origin - line2.Origin);
+            double b = d1.Dot(d2), d = d1.Dot(w), e = d2.Dot(w), denominator = 1 - b * b;
+            if (denominator < Epsilon)
+                return null;
+            double s = (b * e - d) / denominator, t = (e - b * d) / denominator;
+            return new LineSegment(line1.Origin + d1 * s, line2.Origin + d2 * t);
+        }
+    }
+
     public static class Distance
     {
         public static double PointToPoint(Point a, Point b) => new Vector(a - b).GetLength();
+
+        public static double PointToPlane(Point p, GeometricPlane plane) => Math.Abs(new Vector(p - plane.Origin).Dot(plane.Normal.GetNormal()));
+
+        public static double PointToLine(Point p, Line line)
+        {
+            var d = line.Direction.GetNormal();
+            var w = new Vector(p - line.Origin);
+            return new Vector(w - d * w.Dot(d)).GetLength();
+        }
 
         public static double PointToLineSegment(Point p, LineSegment s)
         {

@@ -28,6 +28,8 @@ namespace Tekla.Structures.Model
         public double RotationOffset;
         public DepthEnum Depth = DepthEnum.MIDDLE;
         public double DepthOffset;
+
+        internal Position Copy() => (Position)MemberwiseClone();
     }
 
     public abstract class Part : ModelObject
@@ -43,11 +45,26 @@ namespace Tekla.Structures.Model
         {
             Profile = new Profile { ProfileString = Profile.ProfileString };
             Material = new Material { MaterialString = Material.MaterialString };
-            Position = new Position
-            {
-                Plane = Position.Plane, PlaneOffset = Position.PlaneOffset, Rotation = Position.Rotation,
-                RotationOffset = Position.RotationOffset, Depth = Position.Depth, DepthOffset = Position.DepthOffset
-            };
+            Position = Position.Copy();
+        }
+
+        // The part as the model holds it, in global coordinates: the stored one once inserted.
+        internal Part Global() =>
+            Store.Objects.TryGetValue(Identifier.ID, out var stored) && stored is Part part ? part : (Part)Copy(Store.Plane.ToParent);
+
+        internal virtual Solid Shape() => throw new NotSupportedException();
+
+        internal virtual CoordinateSystem GlobalSystem() => new CoordinateSystem();
+
+        public Solid GetSolid() => Global().Shape();
+
+        public Solid GetSolid(Solid.SolidCreationTypeEnum type) => GetSolid();
+
+        // The part's coordinate system in the current work plane.
+        public CoordinateSystem GetCoordinateSystem()
+        {
+            var system = Global().GlobalSystem();
+            return new CoordinateSystem(Store.Plane.ToLocal(system.Origin), MapVector(Store.Plane.ToLocal, system.AxisX), MapVector(Store.Plane.ToLocal, system.AxisY));
         }
 
         public override bool GetReportProperty(string name, ref double value)
@@ -90,14 +107,15 @@ namespace Tekla.Structures.Model
             EndPoint = f(EndPoint);
         }
 
-        public CoordinateSystem GetCoordinateSystem()
+        internal override Solid Shape() => Solid.Member(this);
+
+        // Points held in global coordinates: X from start to end, Y the profile's height direction.
+        internal override CoordinateSystem GlobalSystem()
         {
-            var start = Store.Plane.ToParent(StartPoint);
-            var x = new Vector(Store.Plane.ToParent(EndPoint) - start).GetNormal();
+            var x = new Vector(EndPoint - StartPoint).GetNormal();
             var y = Math.Abs(x.Z) > 0.999999 ? new Vector(1, 0, 0) : new Vector(new Vector(0, 0, 1) - x * x.Z).GetNormal();
             var angle = ((int)Position.Rotation * 90 + Position.RotationOffset) * Math.PI / 180;
-            y = y * Math.Cos(angle) + x.Cross(y) * Math.Sin(angle);
-            return new CoordinateSystem(StartPoint, MapVector(Store.Plane.ToLocal, x), MapVector(Store.Plane.ToLocal, y));
+            return new CoordinateSystem(StartPoint, x, y * Math.Cos(angle) + x.Cross(y) * Math.Sin(angle));
         }
     }
 }

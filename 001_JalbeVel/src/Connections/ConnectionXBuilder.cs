@@ -156,15 +156,15 @@ namespace WelriVo
             return ba.Insert() ? ba : null;
         }
 
-        private static bool InsertWeld(Part partWelded, Part partWeldTo, BaseWeld.WeldTypeEnum aboveType, BaseWeld.WeldTypeEnum belowType, double aboveSize, double belowSize,
+        private static bool InsertWeld(Part weldFrom, Part weldTo, BaseWeld.WeldTypeEnum typeAbove, BaseWeld.WeldTypeEnum typeBelow, double sizeAbove, double sizeBelow,
                                        Weld.WeldPositionEnum position, string refText = null, double angleabove = 0.0)
         {
-            Weld weld = InitializeSimpleWeld(aboveType, belowType, aboveSize, belowSize, refText);
-            if (weld != null && partWelded != null && partWeldTo != null)
+            Weld weld = InitializeSimpleWeld(typeAbove, typeBelow, sizeAbove, sizeBelow, refText);
+            if (weld != null && weldFrom != null && weldTo != null)
             {
                 weld.Position = position;
-                weld.MainObject = partWeldTo;
-                weld.SecondaryObject = partWelded;
+                weld.MainObject = weldTo;
+                weld.SecondaryObject = weldFrom;
                 weld.AngleAbove = angleabove;
                 weld.Insert();
             }

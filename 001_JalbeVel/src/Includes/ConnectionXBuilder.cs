@@ -234,7 +234,7 @@ namespace WelriVo
             //Over sized bolt holes in plate
             var oversizeBoltGroup = overSizeBolt.Clone();
             oversizeBoltGroup.Hole1 = true;
-            var plateNew = partIndex.GetPlate(PartCategory.RoofCapPlate);
+            var plateNew = partIndex.GetPlate(PartCategory.RoofCapPlate, 0);
             var firstPoint = new Point((P - 1) * spacing + edge, zOffset, 0.0);
             double num1 = -(param.C1 + param.C2 + (double)(M - 1) * spacing + edge);
             double x5 = firstPoint.X;

@@ -83,7 +83,7 @@ namespace WelriVo.Common
             return !aPerp;
         }
 
-        public static bool IsBeamSlopeUpward(Beam beam, Beam column, double columnOffset)
+        public static bool IsBeamSlopeUpward(Beam beam, Beam column, double columnOffset = 0)
         {
             var beamAngle = GetBeamAngleToColumn(beam, column, columnOffset);
             return beamAngle <= 90.0;
@@ -124,7 +124,7 @@ namespace WelriVo.Common
             return angle;
         }
 
-        public static AABB GetLocalExtrema(Part beam)
+        public static AABB GetLocalExtrema(this Part beam)
         {
             AABB localAABB = null;
             using (var workPlane = new WorkPlaneTool())
@@ -170,7 +170,7 @@ namespace WelriVo.Common
             return localPlane;
         }
 
-        public static GeometricPlane GetLocalExtremaPlane(Part beam, Vector normal)
+        public static GeometricPlane GetLocalExtremaPlane(this Part beam, Vector normal)
         {
             GeometricPlane localPlane = null;
             using (var workPlane = new WorkPlaneTool())

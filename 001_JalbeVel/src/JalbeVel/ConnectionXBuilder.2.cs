@@ -6,14 +6,13 @@ using Tekla.Structures;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.Operations;
-using Tekla.Structures.Model.UI;
 using Tekla.Structures.Plugins;
 
 namespace WelriVo
 {
     public partial class ConnectionXBuilder
     {
-        private object CreateExtContinuationPlates(int beamIndex, Part fusePlate, bool left, bool behind,
+        private dynamic CreateExtContinuationPlates(int beamIndex, Part fusePlate, bool left, bool behind,
                                             double width, double depth, double edge, double spacing,
                                             WelriVo.ConnectionXData.PartAttributes attributes,
                                             BoltArray bolt, double weldStartHoldback, double weldEndHoldback, bool createWeld,
@@ -210,7 +209,7 @@ namespace WelriVo
                             if (Common.Tools.IsBeamSlopeUpward(beam1, primary, 0) &&
                                 Common.Tools.IsBeamSlopeUpward(beam2, primary, 0))
                             {
-                                InsertWeld(this, extensionBeam, continuosPlt,
+                                InsertWeld(extensionBeam, continuosPlt,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_PARTIAL_PENETRATION_SINGLE_BEVEL_BUTT_PLUS_FILLET,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, parameters.T5, 0,
                                     Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z, "CJP BACKGOUGE",
@@ -218,7 +217,7 @@ namespace WelriVo
                             }
                             else
                             {
-                                InsertWeld(this, extensionBeam, continuosPlt,
+                                InsertWeld(extensionBeam, continuosPlt,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_PARTIAL_PENETRATION_SINGLE_BEVEL_BUTT_PLUS_FILLET,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, parameters.T5, 0,
                                     Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z, "CJP BACKGOUGE",
@@ -244,7 +243,7 @@ namespace WelriVo
             bolt.Hole1 = behind;
             bolt.Hole2 = !behind;
             bolt.Position.Rotation = Position.RotationEnum.FRONT;
-            this.InsertBolt(bolt, fusePlate, retVal, p1, p2, edge, spacings);
+            InsertBolt(bolt, fusePlate, retVal, p1, p2, edge, spacings);
 
             if (!createWeld && !IsExtendedExtContPlt)
                 return retVal;
@@ -269,19 +268,19 @@ namespace WelriVo
                             ps,
                             pe
                         };
-            var weldSizeNote = this.Weld2Note;
+            var weldSizeNote = Weld2Note;
             if (IsCopyOfContPlt)
-                weldSizeNote = this.Weld2Note_Continuous;
+                weldSizeNote = Weld2Note_Continuous;
 
             var weld = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
                 BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, parameters.W2, parameters.W2, weldSizeNote);
             if (IsCopyOfContPlt && IsExtBentPlate && !(IsExtendedExtContPlt))
             {
-                this.InsertPolyWeld(weld, secondaryPlate, extendedExtPlate, point);
+                InsertPolyWeld(weld, secondaryPlate, extendedExtPlate, point);
             }
             else
             {
-                this.InsertPolyWeld(weld, secondaryPlate, retVal, point);
+                InsertPolyWeld(weld, secondaryPlate, retVal, point);
             }
 
             if (beamIndex == 1 && continuosPlt != null && addNewPlate)
@@ -309,11 +308,11 @@ namespace WelriVo
                     BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, parameters.W2, parameters.W2, weldSizeNote);
                 if (IsExtBentPlate && (IsCopyOfContPlt))
                 {
-                    this.InsertPolyWeld(weld, secondaryPlate, extendedExtPlate, point);
+                    InsertPolyWeld(weld, secondaryPlate, extendedExtPlate, point);
                 }
                 else
                 {
-                    this.InsertPolyWeld(weld, secondaryPlate, continuosPlt, point);
+                    InsertPolyWeld(weld, secondaryPlate, continuosPlt, point);
                 }
             }
 

@@ -29,7 +29,9 @@ namespace WelriVo
             BridgePlate,
             RoofCapPlate,
             R3TopShearPlate,
-            R3BtmShearPlate
+            R3BtmShearPlate,
+            ExtensionBehind,
+            ExtensionFront
         }
 
         internal class PartIndex

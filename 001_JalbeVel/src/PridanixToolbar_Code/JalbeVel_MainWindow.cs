@@ -7,7 +7,6 @@ using Vector = Tekla.Structures.Geometry3d.Vector;
 using Line = Tekla.Structures.Geometry3d.Line;
 using Tekla.Structures;
 using Tekla.Structures.Model;
-using Tekla.Structures.Model.UI;
 using Tekla.Structures.Plugins;
 using Tekla.Structures.Datatype;
 

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using Tekla.Structures.Model.UI;
 using static WelriVo.ConnectionXBuilder;
 using Beam = Tekla.Structures.Model.Beam;
 using Line = Tekla.Structures.Geometry3d.Line;

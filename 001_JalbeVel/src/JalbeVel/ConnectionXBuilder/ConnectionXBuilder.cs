@@ -198,8 +198,8 @@ namespace WelriVo
 			Part topPlate = null, topPlate2 = null;
 			if (!this.IsSlopedCxn)
 			{
-				topPlate = this.CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
-				topPlate2 = this.CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				topPlate = CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				topPlate2 = CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
 
                 this.partIndex.AddPlate(topPlate, PartCategory.CoverPlate, beamIndex, 1);
 				this.partIndex.AddPlate(topPlate2, PartCategory.CoverPlate, beamIndex, 0);
@@ -230,7 +230,7 @@ namespace WelriVo
 				
 				last2 = new GeometricPlane(temppoint1, new Vector(temppoint2 - temppoint1), upVec);
 				
-				topPlate = this.CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				topPlate = CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
 				this.partIndex.AddPlate(topPlate, PartCategory.CoverPlate, beamIndex, 1);
 
                 temppoint1 = Intersection.LineToPlane(Intersection.PlaneToPlane(nearPlane1, edgePlane1), colPlaneBtm);
@@ -240,7 +240,7 @@ namespace WelriVo
                 
                 last = new GeometricPlane(temppoint4, new Vector(temppoint3 - temppoint4), downVec);
 
-				topPlate2 = this.CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				topPlate2 = CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
 				this.partIndex.AddPlate(topPlate2, PartCategory.CoverPlate, beamIndex, 0);
 
                 this.workPlaneTool.SetPlane(workPlane1);
@@ -253,8 +253,8 @@ namespace WelriVo
 			var tbt = boltTemplateOversized.Clone();
 			tbt.BoltType = BoltGroup.BoltTypeEnum.BOLT_TYPE_SITE;
 			
-            var topFusePlateL = this.CreateTopFusePlate(beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, diffTopMP, erectAid);
-			var topFusePlateR = this.CreateTopFusePlate(beam, false, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, diffTopMP, erectAid);
+            var topFusePlateL = CreateTopFusePlate(beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, diffTopMP, erectAid);
+			var topFusePlateR = CreateTopFusePlate(beam, false, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, diffTopMP, erectAid);
 			this.partIndex.AddPlate(topFusePlateL, PartCategory.TopFusePlate, beamIndex, 0);
 			this.partIndex.AddPlate(topFusePlateR, PartCategory.TopFusePlate, beamIndex, 1);
 
@@ -271,8 +271,8 @@ namespace WelriVo
             var tfp2 = this.data.GetPartAttributes(beam2Index, PartCategory.TopFusePlate);
 			var topFuseEdge32 = p2.Edge3;
 
-            var topFusePlateL2 = this.CreateTopFusePlate(beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, diffTopMP, erectAid);
-			var topFusePlateR2 = this.CreateTopFusePlate(beam2, false, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, diffTopMP, erectAid);
+            var topFusePlateL2 = CreateTopFusePlate(beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, diffTopMP, erectAid);
+			var topFusePlateR2 = CreateTopFusePlate(beam2, false, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, diffTopMP, erectAid);
 			this.partIndex.AddPlate(topFusePlateL2, PartCategory.TopFusePlate, beam2Index, 0);
 			
             this.partIndex.AddPlate(topFusePlateR2, PartCategory.TopFusePlate, beam2Index, 1);
@@ -330,8 +330,8 @@ namespace WelriVo
                 this.workPlaneTool.RestorePlane();
 				
                 // Create Bridge Plates
-				bridgePlate = this.CreateBridgePlate(beamIndex, column, true, p, bp, this.data.DF_Chamf, beamPlane1, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), topPlate, topPlate2, false);
-				bridgePlate2 = this.CreateBridgePlate(beam2Index, column, true, p2, bp2, this.data.DF_Chamf, beamPlane2, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), topPlate, topPlate2, true);
+				bridgePlate = CreateBridgePlate(beamIndex, column, true, p, bp, this.data.DF_Chamf, beamPlane1, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), topPlate, topPlate2, false);
+				bridgePlate2 = CreateBridgePlate(beam2Index, column, true, p2, bp2, this.data.DF_Chamf, beamPlane2, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), topPlate, topPlate2, true);
                 this.workPlaneTool.SetPlane(workPlane3);
 
                 minimalFlangeBoltTemplate = p2.F3 < 0.01 ? boltTemplate2 : tbtL;
@@ -342,8 +342,8 @@ namespace WelriVo
             }
 
             // Create bridge plates on the other beam
-            var bridgePlate21 = this.CreateBridgePlate(beamIndex, column, false, p, bp, this.data.DF_Chamf, beamPlane3, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), topPlate, topPlate2, false);
-			var bridgePlate22 = this.CreateBridgePlate(beam2Index, column, false, p2, bp2, this.data.DF_Chamf, beamPlane4, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), topPlate, topPlate2, true);
+            var bridgePlate21 = CreateBridgePlate(beamIndex, column, false, p, bp, this.data.DF_Chamf, beamPlane3, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), topPlate, topPlate2, false);
+			var bridgePlate22 = CreateBridgePlate(beam2Index, column, false, p2, bp2, this.data.DF_Chamf, beamPlane4, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), topPlate, topPlate2, true);
 
             // Beam centric bottom left fuse plate
             this.workPlaneTool.SetPlane(workPlane2);
@@ -351,7 +351,7 @@ namespace WelriVo
             var bfp = this.data.GetPartAttributes(beamIndex, PartCategory.BtmFusePlate);
 			var bfpBoltTemplate = this.data.GetBoltTemplate(beamIndex, out dist1xOversized, out dist1ycOversized, false, Common.AiscTables.HoleType.Oversize);
 			
-            var bottomFusePlateL = this.CreateBottomFusePlate(beam, columnDepth, dist1xOversized, dist1ycOversized, p, bfp, bfpBoltTemplate);
+            var bottomFusePlateL = CreateBottomFusePlate(beam, columnDepth, dist1xOversized, dist1ycOversized, p, bfp, bfpBoltTemplate);
 
             this.partIndex.AddPlate(bottomFusePlateL, PartCategory.BtmFusePlate, beamIndex, 0);
 
@@ -363,7 +363,7 @@ namespace WelriVo
 			var bfpBoltTemplate2 = this.data.GetBoltTemplate(beam2Index, out dist2xOversized, out dist2ycOversized, false, Common.AiscTables.HoleType.Oversize);
             var bfp2 = this.data.GetPartAttributes(beam2Index, PartCategory.BtmFusePlate);
 
-			var bottomFusePlateR = this.CreateBottomFusePlate(beam2, columnDepth, dist2xOversized, dist2ycOversized, p2, bfp2, bfpBoltTemplate2);
+			var bottomFusePlateR = CreateBottomFusePlate(beam2, columnDepth, dist2xOversized, dist2ycOversized, p2, bfp2, bfpBoltTemplate2);
 			this.partIndex.AddPlate(bottomFusePlateR, PartCategory.BtmFusePlate, beam2Index, 0);
             this.workPlaneTool.RestorePlane();
 
@@ -434,17 +434,17 @@ namespace WelriVo
 				if (IsRoofCap) // It's a roof cap so weld to the roof cap plate
 				{
 					Part roofCapPlate = this.partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
-					this.InsertWeld(roofCapPlate, shearTab, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p.W7, p.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
-					this.InsertWeld(roofCapPlate, shearTab2, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p2.W7, p2.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
+					InsertWeld(roofCapPlate, shearTab, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p.W7, p.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
+					InsertWeld(roofCapPlate, shearTab2, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p2.W7, p2.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
 				}
 				else
 				{
-					this.InsertWeld(bridgePlate, shearTab, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p.W7, p.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
-					this.InsertWeld(bridgePlate2, shearTab2, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p2.W7, p2.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
+					InsertWeld(bridgePlate, shearTab, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p.W7, p.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
+					InsertWeld(bridgePlate2, shearTab2, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p2.W7, p2.W7, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z);
 				}
 			}
-			this.InsertWeld(bridgePlate21, shearTab, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p.W7, p.W7, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z);
-			this.InsertWeld(bridgePlate22, shearTab2, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p2.W7, p2.W7, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z);
+			InsertWeld(bridgePlate21, shearTab, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p.W7, p.W7, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z);
+			InsertWeld(bridgePlate22, shearTab2, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, p2.W7, p2.W7, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z);
 
 			// Stiffener plates
 			var spacing = 0.5 * p.T7;

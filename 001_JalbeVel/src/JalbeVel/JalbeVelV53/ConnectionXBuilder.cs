@@ -1,5 +1,4 @@
 using Tekla.Structures.Geometry3d;
-using Tekla.Structures.Model.UI;
 using Tekla.Structures.Model;
 using System.Collections;
 using System.Collections.Generic;
