@@ -64,8 +64,8 @@ namespace Tekla.Structures.Model
         {
             var points = Contour.ContourPoints.Cast<Point>().ToList();
             var z = Front ?? Solid.Front(points, new CoordinateSystem());
-            var x = new Vector(points[1] - points[0]).GetNormal();
-            return new CoordinateSystem(points[0], x, z.Cross(x));
+            var x = new Vector(points[1] - points[0]);
+            return new CoordinateSystem(points[0], x, z.Cross(x).GetNormal());
         }
 
         public override bool Insert()

@@ -76,21 +76,27 @@ namespace Tekla.Structures.Model
         }
     }
 
+    // A work plane, kept in global coordinates; a new one is given in the coordinates of the current work plane.
     public class TransformationPlane
     {
-        internal readonly CoordinateSystem System;
+        internal CoordinateSystem System { get; private set; }
 
         public TransformationPlane() { System = new CoordinateSystem(); }
-        public TransformationPlane(CoordinateSystem system) { System = system; }
-        public TransformationPlane(Point origin, Vector axisX, Vector axisY) { System = new CoordinateSystem(origin, axisX, axisY); }
+
+        public TransformationPlane(CoordinateSystem system) : this(system.Origin, system.AxisX, system.AxisY) { }
+
+        public TransformationPlane(Point origin, Vector axisX, Vector axisY)
+        {
+            System = new CoordinateSystem(Store.Plane.ToParent(origin), ModelObject.MapVector(Store.Plane.ToParent, axisX), ModelObject.MapVector(Store.Plane.ToParent, axisY));
+        }
+
+        internal static TransformationPlane Of(CoordinateSystem global) => new TransformationPlane { System = global };
     }
 
     public class WorkPlaneHandler
     {
-        public TransformationPlane GetCurrentTransformationPlane() =>
-            new TransformationPlane(new CoordinateSystem(new Point(Store.Plane.Origin), new Vector(Store.Plane.AxisX), new Vector(Store.Plane.AxisY)));
+        public TransformationPlane GetCurrentTransformationPlane() => TransformationPlane.Of(Store.Plane);
 
-        // The new plane is given in global coordinates.
         public bool SetCurrentTransformationPlane(TransformationPlane plane)
         {
             Store.Plane = plane.System;

@@ -1,8 +1,10 @@
 // Stand-in for Tekla Structures' model database: the stand-in's own plain text format, one object a line:
 // its type, then tab-separated name=value fields. Names are the object's public members (Profile.ProfileString, ...),
 // points are x,y,z in global millimetres, user properties are user.NAME and component attributes attr.NAME, their
-// values typed s: (string), i: (int) or d: (double); a connection names its primary and secondaries by id.
+// values typed s: (string), i: (int) or d: (double); a connection names its primary and secondaries by id, and other
+// objects the model objects they refer to by #id (which reading leaves out); a list of points is x,y,z;x,y,z.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -61,7 +63,7 @@ namespace Tekla.Structures.Model
 
         private static IEnumerable<MemberInfo> Public(Type type) =>
             type.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.Name != "Identifier").Cast<MemberInfo>()
-                .Concat(type.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.CanRead && p.GetSetMethod(true) != null));
+                .Concat(type.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.CanRead && p.GetSetMethod(true) != null && p.GetIndexParameters().Length == 0));
 
         private static Type TypeOf(MemberInfo m) => m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType;
         private static object GetValue(MemberInfo m, object o) => m is FieldInfo f ? f.GetValue(o) : ((PropertyInfo)m).GetValue(o);
@@ -91,6 +93,10 @@ namespace Tekla.Structures.Model
         {
             if (value is Point p)
                 return string.Format(Invariant, "{0},{1},{2}", p.X, p.Y, p.Z);
+            if (value is ModelObject o)
+                return "#" + o.Identifier.ID;
+            if (value is IList list)
+                return string.Join(";", list.Cast<object>().Select(Format));
             if (value is string || value is Enum || value.GetType().IsPrimitive)
                 return Convert.ToString(value, Invariant);
             return null;
@@ -98,6 +104,8 @@ namespace Tekla.Structures.Model
 
         private static object Parse(Type type, string text)
         {
+            if (type == typeof(ArrayList))
+                return new ArrayList(text.Split(';').Select(t => Parse(typeof(ContourPoint), t)).ToList());
             if (typeof(Point).IsAssignableFrom(type))
             {
                 var xyz = text.Split(',').Select(t => double.Parse(t, Invariant)).ToArray();
@@ -127,6 +135,7 @@ namespace Tekla.Structures.Model
             else if (name == "secondaries") ((Connection)o).SecondaryIds = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
             else if (name.StartsWith("user.")) o.UserProperties[name.Substring(5)] = Untyped(text);
             else if (name.StartsWith("attr.")) ((BaseComponent)o).Attributes[name.Substring(5)] = Untyped(text);
+            else if (text.StartsWith("#")) { }
             else
             {
                 object target = o;

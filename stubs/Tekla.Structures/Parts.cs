@@ -109,13 +109,13 @@ namespace Tekla.Structures.Model
 
         internal override Solid Shape() => Solid.Member(this);
 
-        // Points held in global coordinates: X from start to end, Y the profile's height direction.
+        // Points held in global coordinates: AxisX from start to end (the member's length), AxisY the unit height direction.
         internal override CoordinateSystem GlobalSystem()
         {
             var x = new Vector(EndPoint - StartPoint).GetNormal();
             var y = Math.Abs(x.Z) > 0.999999 ? new Vector(1, 0, 0) : new Vector(new Vector(0, 0, 1) - x * x.Z).GetNormal();
             var angle = ((int)Position.Rotation * 90 + Position.RotationOffset) * Math.PI / 180;
-            return new CoordinateSystem(StartPoint, x, y * Math.Cos(angle) + x.Cross(y) * Math.Sin(angle));
+            return new CoordinateSystem(StartPoint, new Vector(EndPoint - StartPoint), y * Math.Cos(angle) + x.Cross(y) * Math.Sin(angle));
         }
     }
 }

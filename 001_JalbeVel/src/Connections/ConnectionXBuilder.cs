@@ -54,6 +54,10 @@ namespace WelriVo
             this.CombinePlates = datax.DF_Combine_Plates == 1;
             this.DiffTopMPB = datax.DF_DiffTopMPB == 1;
             this.ErectionAid = datax.DF_ErectionAid == 1;
+            if (column == null || beam1 == null)
+            {
+                return false;
+            }
             if (beam2 != null)
             {
                 this.IsSlopedCxn = Tools.IsSlopedCnx(beam1, beam2, column, new Vector(1, 0, 0), 0, 0, 0);
@@ -76,10 +80,6 @@ namespace WelriVo
                 }
             }
 
-            if (column == null || beam1 == null)
-            {
-                return false;
-            }
             using (this.workPlaneTool = new WorkPlaneTool())
             {
                 try

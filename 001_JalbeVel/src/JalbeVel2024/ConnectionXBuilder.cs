@@ -30,8 +30,8 @@ namespace WelriVo
             RoofCapPlate,
             R3TopShearPlate,
             R3BtmShearPlate,
-            ExtensionBehind,
-            ExtensionFront
+            ExtensionBehind = TopExtContPlate,
+            ExtensionFront = BtmExtContPlate
         }
 
         internal class PartIndex

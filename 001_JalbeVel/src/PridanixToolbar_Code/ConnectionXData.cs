@@ -261,7 +261,6 @@ namespace WelriVo
             { PartCategory.ShearTab, 3 }, { PartCategory.ShearTabStop, 3 },
             { PartCategory.TopFusePlate, 4 }, { PartCategory.R3TopShearPlate, 4 }, { PartCategory.R3BtmShearPlate, 4 },
             { PartCategory.TopExtContPlate, 5 }, { PartCategory.TopExtExtContPlate, 5 }, { PartCategory.BtmExtContPlate, 5 },
-            { PartCategory.ExtensionFront, 5 }, { PartCategory.ExtensionBehind, 5 },
             { PartCategory.RoofCapPlate, 6 },
             { PartCategory.TopShearPlate, 7 }, { PartCategory.BtmShearPlate, 7 },
             { PartCategory.BridgePlate, 8 }

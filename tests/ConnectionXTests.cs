@@ -1,0 +1,137 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Tekla.Structures.Geometry3d;
+using Tekla.Structures.Model;
+using WelriVo;
+using WelriVo.Common;
+using WelriVo.Example;
+using Xunit;
+
+namespace PridaNix.Tests
+{
+    public class ConnectionXTests
+    {
+        private readonly TestModel model = new TestModel();
+        private readonly Beam column;
+
+        public ConnectionXTests()
+        {
+            column = model.AddColumn("W14X90", 0, 0);
+        }
+
+        private Beam Beam(double x, double y, double rise = 0, string profile = "W24X76") =>
+            model.AddBeam(profile, new Point(0, 0, 3600), new Point(x, y, 3600 + rise));
+
+        private static Connection Connection(Beam column, IEnumerable<Beam> beams, params (string name, object value)[] attributes)
+        {
+            var connection = new Connection { Name = ConnectionX.Name };
+            connection.SetPrimaryObject(column);
+            connection.SetSecondaryObjects(new ArrayList(beams.ToList()));
+            foreach (var (name, value) in attributes)
+            {
+                if (value is int i) connection.SetAttribute(name, i);
+                else if (value is double d) connection.SetAttribute(name, d);
+                else connection.SetAttribute(name, (string)value);
+            }
+            connection.Insert();
+            return connection;
+        }
+
+        // Runs the plug-in as the example does and returns what it created.
+        private List<ModelObject> Run(Connection connection, bool built = true)
+        {
+            var before = All().Select(o => o.Identifier.ID).ToList();
+            Assert.Equal(built, Example.Run(connection));
+            return All().Where(o => !before.Contains(o.Identifier.ID)).ToList();
+        }
+
+        private List<ModelObject> All()
+        {
+            var all = model.Model.GetModelObjectSelector().GetAllObjects();
+            var list = new List<ModelObject>();
+            while (all.MoveNext())
+                list.Add(all.Current);
+            return list;
+        }
+
+        private static List<Part> Parts(IEnumerable<ModelObject> created, string name) => created.OfType<Part>().Where(p => p.Name == name).ToList();
+
+        // The bolt counts of the bolt arrays that bolt the given parts.
+        private static List<int> Bolts(IEnumerable<ModelObject> created, IEnumerable<Part> parts) =>
+            created.OfType<BoltArray>().Where(b => parts.Any(p => p.Identifier.ID == b.PartToBeBolted.Identifier.ID))
+                .Select(b => b.GetBoltDistXCount() * b.GetBoltDistYCount()).ToList();
+
+        [Fact]
+        public void R8ConnectionWithSideBeamsBuildsPlatesFromTheAttributes()
+        {
+            var beams = new[] { Beam(6000, 0), Beam(0, -6000, 0, "W16X40"), Beam(-6000, 0), Beam(0, 6000, 0, "W16X40") };
+            var created = Run(Connection(column, beams, ("DF_Conn_Type", 0), ("DF_B1_T1", 31.75), ("B1_T1MtlGrade", "A36"),
+                ("DF_B1_M", 3), ("DF_B1_P", 4), ("DF_B1_B", 2), ("DF_B1_T4", 22.225), ("b1_t4name", "TP")));
+
+            var coverPlates = Parts(created, "COVER PLATE");
+            Assert.Equal(2, coverPlates.Count);
+            Assert.All(coverPlates, p => Assert.Equal(("PL31.75", "A36"), (p.Profile.ProfileString, p.Material.MaterialString)));
+            var topPlates = Parts(created, "TP");
+            Assert.Equal(2, topPlates.Count);
+            Assert.All(topPlates, p => Assert.Equal("PL22.225", p.Profile.ProfileString));
+            Assert.Equal(new[] { 2, 2, 3 + 4, 3 + 4 }, Bolts(created, topPlates).OrderBy(c => c));
+            Assert.Equal(4, Parts(created, "SHEAR TAB").Count);
+            Assert.Subset(new HashSet<int>(created.OfType<Fitting>().Select(f => f.Father.Identifier.ID)), new HashSet<int> { beams[1].Identifier.ID, beams[3].Identifier.ID });
+        }
+
+        [Theory]
+        [InlineData(1, 2, 2)]
+        [InlineData(2, 2, 2)]
+        public void R3ConnectionsBuildTopAndBottomPlatesAndShearTabs(int type, int fusePlates, int shearTabs)
+        {
+            var created = Run(Connection(column, new[] { Beam(6000, 0) }, ("DF_Conn_Type", type), ("DF_B1_T2", 25.4), ("R3_B1_T2MtlGrade", "A588"), ("DF_B1_M", 3)));
+
+            var plates = Parts(created, "FUSE PLATE");
+            Assert.Equal(fusePlates, plates.Count);
+            Assert.All(plates, p => Assert.Equal(("PL25.4", "A588"), (p.Profile.ProfileString, p.Material.MaterialString)));
+            Assert.All(Bolts(created, plates), count => Assert.Equal(3, count));
+            Assert.Equal(2, Parts(created, "COVER PLATE").Count);
+            Assert.Equal(shearTabs - 1, Parts(created, "SHEAR TAB").Count);
+            Assert.Empty(Parts(created, "CONT PLATE"));
+        }
+
+        [Fact]
+        public void RoofCapReplacesTheTopContinuationPlates()
+        {
+            var created = Run(Connection(column, new[] { Beam(6000, 0) }, ("DF_Conn_Type", 0), ("DF_Roof_Cap", 1), ("DF_B1_T6", 15.875)));
+            var withoutCap = Run(Connection(model.AddColumn("W14X90", 20000, 0),
+                new[] { model.AddBeam("W24X76", new Point(20000, 0, 3600), new Point(26000, 0, 3600)) }, ("DF_Conn_Type", 0)));
+
+            Assert.Single(created.OfType<ContourPlate>(), p => p.Name == "CONT PLATE");
+            Assert.Equal(2, Parts(created, "CONT PLATE").OfType<Beam>().Count());
+            Assert.Equal(4, Parts(withoutCap, "CONT PLATE").OfType<Beam>().Count());
+            Assert.Single(created.OfType<Fitting>(), f => f.Father.Identifier.ID == column.Identifier.ID);
+        }
+
+        [Fact]
+        public void SecondariesAreSortedBySide()
+        {
+            var right = Beam(6000, 0);
+            var left = Beam(-6000, 0);
+            var side = Beam(0, -6000, 0, "W16X40");
+            var inOrder = Run(Connection(column, new[] { right, left, side }, ("DF_Conn_Type", 0)));
+            var shuffled = Run(Connection(column, new[] { right, side, left }, ("DF_Conn_Type", 0)));
+
+            string Shape(ModelObject o) => o is Part p ? $"{p.Name} {p.GetSolid().MinimumPoint} {p.GetSolid().MaximumPoint}" : o.GetType().Name;
+            Assert.Equal(inOrder.Select(Shape).OrderBy(s => s), shuffled.Select(Shape).OrderBy(s => s));
+            Assert.Equal(3, Parts(inOrder, "SHEAR TAB").Count);
+        }
+
+        [Fact]
+        public void ConnectionWithoutMainBeamBuildsNothing()
+        {
+            var connection = Connection(column, new[] { Beam(0, -6000, 0, "W16X40") }, ("DF_Conn_Type", 0));
+            var plugin = new ConnectionX(Example.Data(connection)) { Primary = column.Identifier, Secondaries = { connection.GetSecondaryObjects().Cast<Beam>().Single().Identifier } };
+            var before = All().Count;
+
+            Assert.False(plugin.Run());
+            Assert.Equal(before, All().Count);
+        }
+    }
+}
