@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using WelriVo;
@@ -31,16 +30,8 @@ namespace PridaNix.Tests
         }
 
         // The plug-in's data as Tekla hands it over for a connection with these attributes (others undefined).
-        private static ConnectionXData Data(params (string name, object value)[] attributes)
-        {
-            var connection = new Connection();
-            foreach (var (name, value) in attributes)
-            {
-                if (value is int i) connection.SetAttribute(name, i);
-                else connection.SetAttribute(name, (double)value);
-            }
-            return Example.Data(connection);
-        }
+        private static ConnectionXData Data(params (string name, object value)[] attributes) =>
+            Example.Data(TestModel.SetAttributes(new Connection(), attributes));
 
         [Theory]
         [InlineData(AiscTables.HoleType.Standard, 31.75, 1.5875, 0.0)]

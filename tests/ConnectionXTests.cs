@@ -1,6 +1,8 @@
-using System.Collections;
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using RalriVan;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using WelriVo;
@@ -23,20 +25,8 @@ namespace PridaNix.Tests
         private Beam Beam(double x, double y, double rise = 0, string profile = "W24X76") =>
             model.AddBeam(profile, new Point(0, 0, 3600), new Point(x, y, 3600 + rise));
 
-        private static Connection Connection(Beam column, IEnumerable<Beam> beams, params (string name, object value)[] attributes)
-        {
-            var connection = new Connection { Name = ConnectionX.Name };
-            connection.SetPrimaryObject(column);
-            connection.SetSecondaryObjects(new ArrayList(beams.ToList()));
-            foreach (var (name, value) in attributes)
-            {
-                if (value is int i) connection.SetAttribute(name, i);
-                else if (value is double d) connection.SetAttribute(name, d);
-                else connection.SetAttribute(name, (string)value);
-            }
-            connection.Insert();
-            return connection;
-        }
+        private Connection Connection(Beam column, IEnumerable<Beam> beams, params (string name, object value)[] attributes) =>
+            model.AddConnection(column, "X1", beams, attributes);
 
         // Runs the plug-in as the example does and returns what it created.
         private List<ModelObject> Run(Connection connection, bool built = true)
@@ -46,14 +36,7 @@ namespace PridaNix.Tests
             return All().Where(o => !before.Contains(o.Identifier.ID)).ToList();
         }
 
-        private List<ModelObject> All()
-        {
-            var all = model.Model.GetModelObjectSelector().GetAllObjects();
-            var list = new List<ModelObject>();
-            while (all.MoveNext())
-                list.Add(all.Current);
-            return list;
-        }
+        private List<ModelObject> All() => model.Objects<ModelObject>();
 
         private static List<Part> Parts(IEnumerable<ModelObject> created, string name) => created.OfType<Part>().Where(p => p.Name == name).ToList();
 
@@ -103,7 +86,7 @@ namespace PridaNix.Tests
             var withoutCap = Run(Connection(model.AddColumn("W14X90", 20000, 0),
                 new[] { model.AddBeam("W24X76", new Point(20000, 0, 3600), new Point(26000, 0, 3600)) }, ("DF_Conn_Type", 0)));
 
-            Assert.Single(created.OfType<ContourPlate>(), p => p.Name == "CONT PLATE");
+            Assert.Equal("PL15.875", Assert.Single(created.OfType<ContourPlate>(), p => p.Name == "CONT PLATE").Profile.ProfileString);
             Assert.Equal(2, Parts(created, "CONT PLATE").OfType<Beam>().Count());
             Assert.Equal(4, Parts(withoutCap, "CONT PLATE").OfType<Beam>().Count());
             Assert.Single(created.OfType<Fitting>(), f => f.Father.Identifier.ID == column.Identifier.ID);
@@ -132,6 +115,27 @@ namespace PridaNix.Tests
 
             Assert.False(plugin.Run());
             Assert.Equal(before, All().Count);
+        }
+
+        [Fact]
+        public void ConnectionsTheImportSetAreBuiltWithTheFilesValues()
+        {
+            var sample = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "../../../../002_RalriVan/example/model");
+            var folder = Directory.CreateDirectory(Path.Combine(model.Folder, "imported")).FullName;
+            File.Copy(Path.Combine(sample, "model.txt"), Path.Combine(folder, "model.txt"));
+            Environment.SetEnvironmentVariable("TEKLA_MODEL", folder);
+            new ImportTool().ImportFile(Path.Combine(sample, "PridaNix.xml"), out _);
+
+            Assert.Equal(2, model.Objects<Connection>().Count);
+            foreach (var connection in model.Objects<Connection>())
+            {
+                var created = Run(connection);
+                Assert.All(Parts(created, "COVER PLATE"), p => Assert.Equal(("PL25.4", "A572-50"), (p.Profile.ProfileString, p.Material.MaterialString)));
+                Assert.All(Parts(created, "TOP PLATE"), p => Assert.Equal("PL12.7", p.Profile.ProfileString));
+                Assert.All(Parts(created, "CONT PLATE"), p => Assert.Equal(("PL12.7*38.1", "A36"), (p.Profile.ProfileString, p.Material.MaterialString)));
+                Assert.Contains(created.OfType<BoltArray>(), b => Math.Abs(b.BoltSize - 22.225) < 1e-6 && b.BoltStandard == "A325N");
+                Assert.NotEmpty(Parts(created, "BRIDGE PLATE"));
+            }
         }
     }
 }

@@ -28,24 +28,6 @@ namespace PridaNix.Tests
             return path;
         }
 
-        private static Connection Connection(Beam column, string code, params Beam[] beams)
-        {
-            var connection = new Connection { Name = "PridaNix_Conn", Code = code };
-            connection.SetPrimaryObject(column);
-            connection.SetSecondaryObjects(new ArrayList(beams));
-            connection.Insert();
-            return connection;
-        }
-
-        private static List<Connection> Connections()
-        {
-            var all = new Model().GetModelObjectSelector().GetAllObjectsWithType(ModelObject.ModelObjectEnum.CONNECTION);
-            var list = new List<Connection>();
-            while (all.MoveNext())
-                list.Add((Connection)all.Current);
-            return list;
-        }
-
         [Fact]
         public void ImportInsertsConnectionsForMatchingMembersAndAppliesAttributes()
         {
@@ -54,7 +36,7 @@ namespace PridaNix.Tests
             var right = model.AddBeam("W18X50", new Point(0, 0, 3600), new Point(6000, 0, 3600));
             var left = model.AddBeam("W18X50", new Point(0, 0, 3600), new Point(-6000, 0, 3600));
             var side = model.AddBeam("W16X40", new Point(0, 0, 3600), new Point(0, 6000, 3600));
-            var existing = Connection(model.AddColumn("W14X90", 0, 9000), "C1", model.AddBeam("W24X76", new Point(0, 9000, 3600), new Point(6000, 9000, 3600)));
+            var existing = model.AddConnection(model.AddColumn("W14X90", 0, 9000), "C1", new[] { model.AddBeam("W24X76", new Point(0, 9000, 3600), new Point(6000, 9000, 3600)) });
             model.Model.CommitChanges();
             var file = XmlFile(model, Component("C1", "W14X90", "W24X76"), Component("C2", "W14X90", "W18X50", "W18X50"));
 
@@ -62,11 +44,11 @@ namespace PridaNix.Tests
 
             Assert.Equal("2 components (xml) read. 2 of 2 applied OK in model and 0 with member size warnings. 0 had error. 1 New components successfully inserted in model.", status);
             Assert.Equal(1, result.NewCount);
-            var inserted = Connections().Single(c => c.Code == "C2");
+            var inserted = model.Objects<Connection>().Single(c => c.Code == "C2");
             Assert.Equal(column.Identifier.ID, inserted.GetPrimaryObject().Identifier.ID);
             Assert.Equal(new[] { right.Identifier.ID, left.Identifier.ID, side.Identifier.ID },
                 inserted.GetSecondaryObjects().Cast<Beam>().Select(b => b.Identifier.ID));
-            foreach (var connection in new[] { inserted, Connections().Single(c => c.Identifier.ID == existing.Identifier.ID) })
+            foreach (var connection in new[] { inserted, model.Objects<Connection>().Single(c => c.Identifier.ID == existing.Identifier.ID) })
             {
                 double c1 = 0, diameter = 0;
                 int type = -1, m = 0;
@@ -99,7 +81,7 @@ namespace PridaNix.Tests
             var result = new ImportTool().ImportFile(file, out _);
 
             Assert.Equal((0, 0), (result.NewCount, result.TotalModelCount));
-            Assert.Empty(Connections());
+            Assert.Empty(model.Objects<Connection>());
         }
 
         [Fact]
@@ -108,9 +90,9 @@ namespace PridaNix.Tests
             var model = new TestModel();
             var column = model.AddColumn("W14X90", 0, 0);
             var beam = model.AddBeam("W18X50", new Point(0, 0, 3600), new Point(6000, 0, 3600));
-            Connection(column, "X9", beam);
-            Connection(column, "", beam);
-            Connection(column, "C1", model.AddBeam("W24X76", new Point(0, 0, 3600), new Point(-6000, 0, 3600)));
+            model.AddConnection(column, "X9", new[] { beam });
+            model.AddConnection(column, "", new[] { beam });
+            model.AddConnection(column, "C1", new[] { model.AddBeam("W24X76", new Point(0, 0, 3600), new Point(-6000, 0, 3600)) });
             var file = XmlFile(model, Component("C1", "W14X90", "W18X50"));
 
             var result = new ImportTool().ImportFile(file, out var status);
@@ -143,8 +125,8 @@ namespace PridaNix.Tests
             var model = new TestModel();
             var column = model.AddColumn("W14X90", 0, 0);
             var beam = model.AddBeam("W18X50", new Point(0, 0, 3600), new Point(6000, 0, 3600));
-            Connection(column, "C1", beam);
-            Connection(column, "C1", beam);
+            model.AddConnection(column, "C1", new[] { beam });
+            model.AddConnection(column, "C1", new[] { beam });
             var worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             worker.CancelAsync();
 
@@ -153,7 +135,7 @@ namespace PridaNix.Tests
             Assert.Equal("Process was canceled by user!", status);
             Assert.Contains("User canceled the process at:", File.ReadAllText(Path.Combine(model.Folder, "PridaNixXML.log")));
             int m = 0;
-            Assert.False(Connections()[1].GetAttribute("DF_B1_M", ref m));
+            Assert.False(model.Objects<Connection>()[1].GetAttribute("DF_B1_M", ref m));
         }
     }
 }

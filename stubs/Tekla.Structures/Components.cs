@@ -53,12 +53,6 @@ namespace Tekla.Structures.Model
             return true;
         }
 
-        public bool SetSecondaryObject(ModelObject secondary)
-        {
-            SecondaryIds = new List<int> { secondary.Identifier.ID };
-            return true;
-        }
-
         public bool SetSecondaryObjects(ArrayList secondaries)
         {
             SecondaryIds = secondaries.Cast<ModelObject>().Select(o => o.Identifier.ID).ToList();

@@ -141,8 +141,6 @@ namespace Tekla.Structures.Model
         public void AddBoltDistY(double distance) { distY.Add(distance); }
         public int GetBoltDistXCount() => distX.Count;
         public int GetBoltDistYCount() => distY.Count;
-        public double GetBoltDistX(int index) => distX[index];
-        public double GetBoltDistY(int index) => distY[index];
 
         internal override void Map(Func<Point, Point> f)
         {

@@ -35,20 +35,18 @@ namespace Tekla.Structures.Geometry3d
         public double Dot(Vector v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector Cross(Vector v) => new Vector(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
 
-        public double Normalize() => Normalize(1.0);
-
-        public double Normalize(double length)
-        {
-            var l = GetLength();
-            if (l == 0) return 0;
-            X *= length / l; Y *= length / l; Z *= length / l;
-            return length;
-        }
 
         public double GetAngleBetween(Vector v)
         {
             var l = GetLength() * v.GetLength();
             return l == 0 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, Dot(v) / l)));
+        }
+
+        public double Normalize()
+        {
+            var l = GetLength();
+            if (l > 0) { X /= l; Y /= l; Z /= l; }
+            return l > 0 ? 1 : 0;
         }
 
         public Vector GetNormal()
@@ -66,8 +64,6 @@ namespace Tekla.Structures.Geometry3d
         public LineSegment() { Point1 = new Point(); Point2 = new Point(); }
         public LineSegment(Point p1, Point p2) { Point1 = p1; Point2 = p2; }
 
-        public double Length() => Distance.PointToPoint(Point1, Point2);
-        public Vector GetDirectionVector() => new Vector(Point2 - Point1).GetNormal();
     }
 
     public class Line
@@ -120,9 +116,7 @@ namespace Tekla.Structures.Geometry3d
         public GeometricPlane() : this(new Point(), new Vector(0, 0, 1)) { }
         public GeometricPlane(Point origin, Vector normal) { Origin = origin; Normal = normal; }
         public GeometricPlane(Point origin, Vector axisX, Vector axisY) : this(origin, axisX.Cross(axisY)) { }
-        public GeometricPlane(CoordinateSystem system) : this(system.Origin, system.AxisX, system.AxisY) { }
 
-        public Vector GetNormal() => Normal.GetNormal();
     }
 
     public class AABB
@@ -132,7 +126,6 @@ namespace Tekla.Structures.Geometry3d
         public AABB() { MinPoint = new Point(); MaxPoint = new Point(); }
         public AABB(Point minPoint, Point maxPoint) { MinPoint = minPoint; MaxPoint = maxPoint; }
 
-        public Point GetCenterPoint() => (MinPoint + MaxPoint) * 0.5;
     }
 
     // Where lines and planes meet; null where nothing meets (parallel).
@@ -190,8 +183,6 @@ namespace Tekla.Structures.Geometry3d
     public static class Distance
     {
         public static double PointToPoint(Point a, Point b) => new Vector(a - b).GetLength();
-
-        public static double PointToPlane(Point p, GeometricPlane plane) => Math.Abs(new Vector(p - plane.Origin).Dot(plane.Normal.GetNormal()));
 
         public static double PointToLine(Point p, Line line)
         {

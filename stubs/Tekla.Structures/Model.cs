@@ -47,7 +47,6 @@ namespace Tekla.Structures.Model
 
     public class ModelInfo
     {
-        public string ModelName;
         public string ModelPath;
     }
 
@@ -55,10 +54,8 @@ namespace Tekla.Structures.Model
     {
         public Model() { Store.Open(); }
 
-        public bool GetConnectionStatus() => true;
-
         public ModelInfo GetInfo() =>
-            Store.Folder == null ? null : new ModelInfo { ModelPath = Store.Folder, ModelName = System.IO.Path.GetFileName(Store.Folder) };
+            Store.Folder == null ? null : new ModelInfo { ModelPath = Store.Folder };
 
         public ModelObjectSelector GetModelObjectSelector() => new ModelObjectSelector();
 
@@ -122,7 +119,6 @@ namespace Tekla.Structures.Model
         public ModelObject Current => Store.Get(new Identifier(ids[index]));
         object IEnumerator.Current => Current;
 
-        public int GetSize() => ids.Count;
         public bool MoveNext() => ++index < ids.Count;
         public void Reset() { index = -1; }
     }
@@ -183,16 +179,9 @@ namespace Tekla.Structures.Model
         public BaseComponent GetFatherComponent() => Store.Get(new Identifier(FatherId)) as BaseComponent;
 
         public bool SetUserProperty(string name, string value) { UserProperties[name] = value; return true; }
-        public bool SetUserProperty(string name, double value) { UserProperties[name] = value; return true; }
-        public bool SetUserProperty(string name, int value) { UserProperties[name] = value; return true; }
 
-        public bool GetUserProperty(string name, ref string value) => Get(UserProperties, name, ref value);
-        public bool GetUserProperty(string name, ref double value) => Get(UserProperties, name, ref value);
-        public bool GetUserProperty(string name, ref int value) => Get(UserProperties, name, ref value);
-
-        public virtual bool GetReportProperty(string name, ref string value) => GetUserProperty(name, ref value);
-        public virtual bool GetReportProperty(string name, ref double value) => GetUserProperty(name, ref value);
-        public virtual bool GetReportProperty(string name, ref int value) => GetUserProperty(name, ref value);
+        public virtual bool GetReportProperty(string name, ref string value) => Get(UserProperties, name, ref value);
+        public virtual bool GetReportProperty(string name, ref double value) => Get(UserProperties, name, ref value);
 
         internal static bool Get<T>(Dictionary<string, object> values, string name, ref T value)
         {

@@ -96,7 +96,6 @@ namespace Tekla.Structures.Model
 
         public Beam() : this(BeamTypeEnum.BEAM) { }
         public Beam(BeamTypeEnum type) { Type = type; }
-        public Beam(Point startPoint, Point endPoint) : this() { StartPoint = startPoint; EndPoint = endPoint; }
 
         internal override ModelObjectEnum Kind => ModelObjectEnum.BEAM;
 

@@ -13,8 +13,6 @@ namespace Tekla.Structures
 
         public Identifier() { }
         public Identifier(int id) { ID = id; }
-
-        public bool IsValid() => ID > 0;
     }
 
     public enum PositionTypeEnum { COLLISION_PLANE, MIDDLE_PLANE, GUSSET_PLANE, BOX_PLANE, FITTING_PLANE }
