@@ -93,6 +93,28 @@ namespace PridaNix.Tests
         }
 
         [Fact]
+        public void OptionsChangeTheParts()
+        {
+            List<ModelObject> Build(double rise, params (string name, object value)[] attributes)
+            {
+                var x = model.Objects<Beam>().Count * 20000.0;
+                var c = model.AddColumn("W14X90", x, 0);
+                var beams = new[] { 6000.0, -6000.0 }.Select(dx => model.AddBeam("W24X76", new Point(x, 0, 3600), new Point(x + dx, 0, 3600 + rise)));
+                return Run(model.AddConnection(c, "X1", beams.ToList(), new[] { ("DF_Conn_Type", (object)0) }.Concat(attributes).ToArray()));
+            }
+
+            var plain = Build(0);
+            var differentTop = Build(0, ("DF_DiffTopMPB", 1), ("DF_B1_BTop", 3), ("DF_B2_BTop", 3));
+            Assert.Equal(new[] { 3, 3, 3, 3 }, Bolts(differentTop, Parts(differentTop, "TOP PLATE")).Where(c => c < 5));
+            var erectionAid = Build(0, ("DF_ErectionAid", 1));
+            Assert.Equal(plain.OfType<BoltArray>().Count() + 8, erectionAid.OfType<BoltArray>().Count());
+            var sloped = Build(600);
+            Assert.Equal(2 * Parts(plain, "CONT PLATE").Count, Parts(sloped, "CONT PLATE").Count);
+            var bent = Build(600, ("DF_Bent_Ext_Plate", 1));
+            Assert.Equal(4, bent.OfType<BentPlate>().Count());
+        }
+
+        [Fact]
         public void SecondariesAreSortedBySide()
         {
             var right = Beam(6000, 0);
