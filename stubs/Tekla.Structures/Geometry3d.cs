@@ -61,7 +61,6 @@ namespace Tekla.Structures.Geometry3d
     {
         public Point Point1, Point2;
 
-        public LineSegment() { Point1 = new Point(); Point2 = new Point(); }
         public LineSegment(Point p1, Point p2) { Point1 = p1; Point2 = p2; }
 
     }
@@ -71,7 +70,6 @@ namespace Tekla.Structures.Geometry3d
         public Point Origin;
         public Vector Direction;
 
-        public Line() { Origin = new Point(); Direction = new Vector(); }
         public Line(Point p1, Point p2) { Origin = new Point(p1); Direction = new Vector(p2 - p1); }
         public Line(Point origin, Vector direction) { Origin = new Point(origin); Direction = new Vector(direction); }
         public Line(LineSegment segment) : this(segment.Point1, segment.Point2) { }
@@ -113,7 +111,6 @@ namespace Tekla.Structures.Geometry3d
         public Point Origin;
         public Vector Normal;
 
-        public GeometricPlane() : this(new Point(), new Vector(0, 0, 1)) { }
         public GeometricPlane(Point origin, Vector normal) { Origin = origin; Normal = normal; }
         public GeometricPlane(Point origin, Vector axisX, Vector axisY) : this(origin, axisX.Cross(axisY)) { }
 
@@ -123,7 +120,6 @@ namespace Tekla.Structures.Geometry3d
     {
         public Point MinPoint, MaxPoint;
 
-        public AABB() { MinPoint = new Point(); MaxPoint = new Point(); }
         public AABB(Point minPoint, Point maxPoint) { MinPoint = minPoint; MaxPoint = maxPoint; }
 
     }

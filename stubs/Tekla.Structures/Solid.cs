@@ -28,10 +28,15 @@ namespace Tekla.Structures.Model
             plane = Store.Plane;
         }
 
-        private IEnumerable<Point> Local => faces.SelectMany(f => f).Select(plane.ToLocal);
+        public Point MinimumPoint => Bound(Enumerable.Min);
+        public Point MaximumPoint => Bound(Enumerable.Max);
 
-        public Point MinimumPoint => new Point(Local.Min(p => p.X), Local.Min(p => p.Y), Local.Min(p => p.Z));
-        public Point MaximumPoint => new Point(Local.Max(p => p.X), Local.Max(p => p.Y), Local.Max(p => p.Z));
+        // The corner of the solid's box in the work plane, each coordinate chosen by the given function.
+        private Point Bound(Func<IEnumerable<double>, double> pick)
+        {
+            var local = faces.SelectMany(f => f).Select(plane.ToLocal).ToList();
+            return new Point(pick(local.Select(p => p.X)), pick(local.Select(p => p.Y)), pick(local.Select(p => p.Z)));
+        }
 
         // The points where the segment from point1 to point2 crosses the faces, ordered from point1.
         public ArrayList Intersect(Point point1, Point point2)
