@@ -1,9 +1,12 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using RalriVan;
+using Tekla.Structures.Plugins;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Xunit;
@@ -66,6 +69,28 @@ namespace PridaNix.Tests
             var log = File.ReadAllText(Path.Combine(model.Folder, "PridaNixXML.log"));
             Assert.Contains("Reading 2 components from file " + file, log);
             Assert.Contains("1 new components inserted in model", log);
+        }
+
+        [Fact]
+        public void TheDialogImportsTheChosenFile()
+        {
+            var model = new TestModel();
+            var column = model.AddColumn("W14X90", 0, 0);
+            model.AddBeam("W18X50", new Point(0, 0, 3600), new Point(6000, 0, 3600));
+            var file = XmlFile(model, Component("C1", "W14X90", "W18X50"));
+            var ui = (PluginUserInterfaceAttribute)Attribute.GetCustomAttribute(typeof(ImportPlugin), typeof(PluginUserInterfaceAttribute));
+
+            using (var form = (Form)Activator.CreateInstance(typeof(ImportPlugin).Assembly.GetType(ui.Description, true)))
+            {
+                form.Show();
+                form.Controls.Find("fileNameTextBox", true)[0].Text = file;
+                ((Button)form.Controls.Find("importButton", true)[0]).PerformClick();
+                do Application.DoEvents(); while (!form.Enabled);
+
+                Assert.Equal("1 components (xml) read. 1 of 1 applied OK in model and 0 with member size warnings. 0 had error. 1 New components successfully inserted in model.",
+                    form.Controls.Find("statusLabel", true)[0].Text);
+            }
+            Assert.Equal(column.Identifier.ID, model.Objects<Connection>().Single(c => c.Code == "C1").GetPrimaryObject().Identifier.ID);
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // Stand-in for Tekla Structures' dialog base (Tekla.Structures.Dialog): a plain WinForms form whose controls are
-// tied to plug-in attributes by name through structuresExtender; Apply() takes the values of those controls.
+// tied to plug-in attributes by name through structuresExtender. The host's part (handing the values to the plug-in
+// on Apply) is not here.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -9,13 +9,7 @@ namespace Tekla.Structures.Dialog
 {
     public class StructuresExtender
     {
-        internal readonly Dictionary<object, string> AttributeNames = new Dictionary<object, string>();
-
-        public void SetAttributeName(object control, string name)
-        {
-            if (name == null) AttributeNames.Remove(control);
-            else AttributeNames[control] = name;
-        }
+        public void SetAttributeName(object control, string name) { }
 
         public void SetAttributeTypeName(object control, string typeName) { }
 
@@ -32,16 +26,10 @@ namespace Tekla.Structures.Dialog
     {
         protected StructuresExtender structuresExtender = new StructuresExtender();
         private readonly Localization localization = new Localization();
-        private readonly Dictionary<string, string> applied = new Dictionary<string, string>();
 
         public Localization Localization => localization;
 
-        public void Apply()
-        {
-            foreach (var pair in structuresExtender.AttributeNames)
-                if (pair.Key is Control control)
-                    applied[pair.Value] = control.Text;
-        }
+        public void Apply() { }
 
         public T GetAttributeValue<T>(Control control) => (T)Convert.ChangeType(control.Text, typeof(T));
 
