@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using RalriVan;
 using RalriVan.ImportModel;
 using Xunit;
@@ -51,15 +52,18 @@ namespace PridaNix.Tests
             Assert.Equal(number, attributes.GetValue("DF_B2_PlateShift"));
         }
 
-        [Fact]
-        public void ReadBeamReadsTheNestedGroupsOfEachBeam()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReadBeamReadsTheNestedGroupsOfEachBeam(bool withoutWhitespace)
         {
             var path = Path.GetTempFileName();
-            File.WriteAllText(path, "<PridaNix>\n  <PridaNixComponent>\n    <Members>\n      <ID>C7</ID>\n    </Members>\n"
+            var xml = "<PridaNix>\n  <PridaNixComponent>\n    <Members>\n      <ID>C7</ID>\n    </Members>\n"
                 + "    <Beam>\n      <BeamSize>W24X76</BeamSize>\n      <Welds>\n        <W2HB>0.375</W2HB>\n      </Welds>\n"
                 + "      <Bolts>\n        <BoltGrade>A490</BoltGrade>\n        <P>3</P>\n      </Bolts>\n    </Beam>\n"
                 + "    <Beam>\n      <BeamSize>W18X50</BeamSize>\n      <ShearTabDims>\n        <S2>12</S2>\n      </ShearTabDims>\n    </Beam>\n"
-                + "  </PridaNixComponent>\n</PridaNix>\n");
+                + "  </PridaNixComponent>\n</PridaNix>\n";
+            File.WriteAllText(path, withoutWhitespace ? Regex.Replace(xml, @">\s+<", "><") : xml);
             var file = new XmlImportFile();
 
             file.ImportFile(path);

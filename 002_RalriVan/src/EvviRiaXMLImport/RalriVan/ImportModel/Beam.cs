@@ -283,10 +283,10 @@ namespace RalriVan.ImportModel
                     switch (reader.Name)
                     {
                         case "BeamSize":
-                            beam.BeamSize = reader.ReadElementContentAsString();
+                            beam.BeamSize = reader.ReadString();
                             break;
                         case "BeamNumber":
-                            beam.BeamNumber = reader.ReadElementContentAsInt();
+                            beam.BeamNumber = System.Xml.XmlConvert.ToInt32(reader.ReadString());
                             break;
                         default:
                             var prop = beam.GetType().GetProperty(reader.Name);
@@ -315,15 +315,15 @@ namespace RalriVan.ImportModel
                         continue;
                     if (prop.PropertyType == typeof(string))
                     {
-                        prop.SetValue(element, reader.ReadElementContentAsString());
+                        prop.SetValue(element, reader.ReadString());
                     }
                     else if (prop.PropertyType == typeof(int))
                     {
-                        prop.SetValue(element, reader.ReadElementContentAsInt());
+                        prop.SetValue(element, System.Xml.XmlConvert.ToInt32(reader.ReadString()));
                     }
                     else if (prop.PropertyType == typeof(double))
                     {
-                        prop.SetValue(element, reader.ReadElementContentAsDouble());
+                        prop.SetValue(element, System.Xml.XmlConvert.ToDouble(reader.ReadString()));
                     }
                 }
                 else if (reader.NodeType == System.Xml.XmlNodeType.EndElement && reader.Name == stopNode)
