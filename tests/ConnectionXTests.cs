@@ -45,6 +45,15 @@ namespace PridaNix.Tests
             created.OfType<BoltArray>().Where(b => parts.Any(p => p.Identifier.ID == b.PartToBeBolted.Identifier.ID))
                 .Select(b => b.GetBoltDistXCount() * b.GetBoltDistYCount()).ToList();
 
+        // Runs a connection of the given type on a new column and two W24X76 beams that rise by rise away from it.
+        private List<ModelObject> TwoSided(int type, double rise, params (string name, object value)[] attributes)
+        {
+            var x = model.Objects<Beam>().Count * 20000.0;
+            var c = model.AddColumn("W14X90", x, 0);
+            var beams = new[] { 6000.0, -6000.0 }.Select(dx => model.AddBeam("W24X76", new Point(x, 0, 3600), new Point(x + dx, 0, 3600 + rise)));
+            return Run(model.AddConnection(c, "X1", beams.ToList(), new[] { ("DF_Conn_Type", (object)type) }.Concat(attributes).ToArray()));
+        }
+
         [Fact]
         public void R8ConnectionWithSideBeamsBuildsPlatesFromTheAttributes()
         {
@@ -95,13 +104,7 @@ namespace PridaNix.Tests
         [Fact]
         public void OptionsChangeTheParts()
         {
-            List<ModelObject> Build(double rise, params (string name, object value)[] attributes)
-            {
-                var x = model.Objects<Beam>().Count * 20000.0;
-                var c = model.AddColumn("W14X90", x, 0);
-                var beams = new[] { 6000.0, -6000.0 }.Select(dx => model.AddBeam("W24X76", new Point(x, 0, 3600), new Point(x + dx, 0, 3600 + rise)));
-                return Run(model.AddConnection(c, "X1", beams.ToList(), new[] { ("DF_Conn_Type", (object)0) }.Concat(attributes).ToArray()));
-            }
+            List<ModelObject> Build(double rise, params (string name, object value)[] attributes) => TwoSided(0, rise, attributes);
 
             var plain = Build(0);
             var differentTop = Build(0, ("DF_DiffTopMPB", 1), ("DF_B1_BTop", 3), ("DF_B2_BTop", 3));
@@ -112,6 +115,26 @@ namespace PridaNix.Tests
             Assert.Equal(2 * Parts(plain, "CONT PLATE").Count, Parts(sloped, "CONT PLATE").Count);
             var bent = Build(600, ("DF_Bent_Ext_Plate", 1));
             Assert.Equal(4, bent.OfType<BentPlate>().Count());
+        }
+
+        [Fact]
+        public void R3ConnectionsPlaceTheSecondBeamsPlatesByItsOwnDimensions()
+        {
+            // Sloped: the second beam's thicker plate moves the cover plates' top and bottom edges alike.
+            var thin = Parts(TwoSided(1, 600, ("DF_Roof_Cap", 0), ("DF_B2_T2", 19.05)), "COVER PLATE").Select(p => p.GetSolid()).ToList();
+            var thick = Parts(TwoSided(1, 600, ("DF_Roof_Cap", 0), ("DF_B2_T2", 31.75)), "COVER PLATE").Select(p => p.GetSolid()).ToList();
+            var rise = thick.Max(s => s.MaximumPoint.Z) - thin.Max(s => s.MaximumPoint.Z);
+            Assert.True(rise > 0);
+            Assert.Equal(rise, thin.Min(s => s.MinimumPoint.Z) - thick.Min(s => s.MinimumPoint.Z), 6);
+
+            // Roof cap: the cap plate and its bolts sit as far from the column on the second beam's side as on the first's.
+            var x0 = model.Objects<Beam>().Count * 20000.0;
+            var created = TwoSided(1, 0, ("DF_Roof_Cap", 1), ("DF_B2_C3", 19.05));
+            var cap = Parts(created, "FUSE PLATE").OrderBy(p => p.GetSolid().MaximumPoint.Z).Last();
+            Assert.Equal(cap.GetSolid().MaximumPoint.X - x0, x0 - cap.GetSolid().MinimumPoint.X, 6);
+            var boltX = created.OfType<BoltArray>().Where(b => b.PartToBeBolted.Identifier.ID == cap.Identifier.ID)
+                .SelectMany(b => new[] { b.FirstPosition.X - x0, b.SecondPosition.X - x0 }).ToList();
+            Assert.Equal(boltX.Max(), -boltX.Min(), 6);
         }
 
         [Fact]

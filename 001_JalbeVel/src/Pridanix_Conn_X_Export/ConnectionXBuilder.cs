@@ -70,7 +70,7 @@ namespace WelriVo
 
             if (has_two_beams)
             {
-                bottomEdgeOfCapPlate = -param.C1 + param.C3 - heightc +  param.C3 - (beam2param.C1 + (M2 - 1) * beam2spacing + beam2param.Edge2); // Offgauge of beam2 minus ( edge distance of last bolt2 - plate height )
+                bottomEdgeOfCapPlate = -param.C1 + param.C3 - heightc +  beam2param.C3 - (beam2param.C1 + (M2 - 1) * beam2spacing + beam2param.Edge2); // Offgauge of beam2 minus ( edge distance of last bolt2 - plate height )
             }
 
             if (
@@ -184,7 +184,7 @@ namespace WelriVo
                     bolt.Hole1 = true;
                     bolt.Hole2 = false;
                     
-                    var c = -param.C1 + param.C3 - heightc + param.C3 - beam2param.C1;
+                    var c = -param.C1 + param.C3 - heightc + beam2param.C3 - beam2param.C1;
                     startPoint = new Point(c - (M2 - 1) * beam2spacing, offsetY, 0);
                     endPoint = new Point(c, offsetY, 0);
                     patternSpacing = new Spacing(M2 - 1, beam2spacing);

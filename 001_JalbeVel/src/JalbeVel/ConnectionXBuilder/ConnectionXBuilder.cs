@@ -301,7 +301,7 @@ namespace WelriVo
                 this.workPlaneTool.RestorePlane();
                 this.workPlaneTool.SetPlane(workPlane3);
 
-				this.CreateRoofCapPlate(column, beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, dist2ycShortSlot, p2, p2, tecp, columnWidth, dist2x, dist2ycOversized, minimalFlangeBoltTemplate, true, beam2Index, beamPlane2, diffTopMP);
+				this.CreateRoofCapPlate(column, beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, dist2ycShortSlot, p2, p2, tecp2, columnWidth, dist2x, dist2ycOversized, minimalFlangeBoltTemplate, true, beam2Index, beamPlane2, diffTopMP);
 
                 var fittingPoint = new Point(0, 0, -p.T6);
 				Tools.CreateFitting(column, new GeometricPlane(fittingPoint, new Vector(0, 0, 100)));

@@ -146,7 +146,7 @@ namespace WelriVo
                 beamBotFlangeRCustom = beamBotFlangePlane.Offset(b1p.C2 + b1p.T2);
 
                 beam2TopFlangeLCustom = (data.DF_Roof_Cap == 0) ? beam2TopFlangePlane.Offset(b1p.C2 + b2p.T2) : beam2TopFlangePlane;
-                beam2BotFlangeLCustom = beam2BotFlangePlane.Offset(b1p.C2 + b1p.T2);
+                beam2BotFlangeLCustom = beam2BotFlangePlane.Offset(b1p.C2 + b2p.T2);
             }
 
             Point ptLT = Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopFlangePlane, columnFrontFlangePlane), new GeometricPlane(csBeam1.Origin, csColumn.UnitZ()));
