@@ -138,6 +138,22 @@ namespace PridaNix.Tests
         }
 
         [Fact]
+        public void PlatesFollowHowTheTwoBeamsFacesMeet()
+        {
+            // Flanges at different levels: each beam's continuation plates take its own size.
+            var beams = new[] { Beam(6000, 0), model.AddBeam("W24X76", new Point(0, 0, 3400), new Point(-6000, 0, 3400)) };
+            var plates = Parts(Run(Connection(column, beams, ("DF_Conn_Type", 0), ("DF_Roof_Cap", 0), ("DF_B2_C4", 152.4))), "CONT PLATE");
+            Assert.Equal(8, plates.Count);
+            Assert.All(plates, p => Assert.Equal(p.GetSolid().MinimumPoint.X + p.GetSolid().MaximumPoint.X > 0 ? "PL12.7*101.6" : "PL12.7*152.4", p.Profile.ProfileString));
+
+            // One straight sloped line through the column keeps its roof cap: a fuse plate across the column.
+            var c = model.AddColumn("W14X90", 20000, 0);
+            beams = new[] { model.AddBeam("W24X76", new Point(20000, 0, 3600), new Point(26000, 0, 4200)), model.AddBeam("W24X76", new Point(20000, 0, 3600), new Point(14000, 0, 3000)) };
+            var fusePlates = Parts(Run(Connection(c, beams, ("DF_Conn_Type", 1), ("DF_Roof_Cap", 1))), "FUSE PLATE");
+            Assert.Contains(fusePlates, p => p.GetSolid().MinimumPoint.X < 20000 - 200 && p.GetSolid().MaximumPoint.X > 20000 + 200);
+        }
+
+        [Fact]
         public void SecondariesAreSortedBySide()
         {
             var right = Beam(6000, 0);

@@ -72,7 +72,7 @@ namespace WelriVo
             {
                 if(beam2 != null)
                 {
-                    this.IsSingleSlopedCxn = Tools.AreBeamFacesCoPlanar(beam1, beam2, new Vector(1, 0, 0), 0, 0);
+                    this.IsSingleSlopedCxn = Tools.GetBeamsDotProduct(beam1, beam2, new Vector(1, 0, 0)) >= .9999999999;
                     if (!this.IsSingleSlopedCxn && this.IsRoofCap)
                     {
                         this.IsRoofCap = false;

@@ -46,7 +46,7 @@ namespace WelriVo.Common
             var up0 = beam0Plane.Normal.GetNormal();
             var up1 = beam1Plane.Normal.GetNormal();
 
-            return up0.Dot(up1) >= .9999999999;
+            return up0.Dot(up1) >= .9999999999 && Math.Abs(up0.Dot(new Vector(beam1Plane.Origin - beam0Plane.Origin))) < DimTolerance;
         }
 
         public static double GetBeamsDotProduct(Beam beamA, Beam beamB, Vector normal)
