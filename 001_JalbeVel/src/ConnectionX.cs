@@ -1,14 +1,8 @@
-using System.Drawing;
 using System.Windows.Forms;
-using MessageBox = System.Windows.MessageBox;
 using Tekla.Structures.Geometry3d;
-using Point = Tekla.Structures.Geometry3d.Point;
-using Vector = Tekla.Structures.Geometry3d.Vector;
-using Line = Tekla.Structures.Geometry3d.Line;
 using Tekla.Structures;
 using Tekla.Structures.Model;
 using Tekla.Structures.Plugins;
-using Tekla.Structures.Datatype;
 
 namespace WelriVo
 {

@@ -1,12 +1,8 @@
 using System;
-using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Xml.Serialization;
 using Tekla.Structures;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.Operations;
-using Tekla.Structures.Plugins;
 
 namespace WelriVo
 {

@@ -1,25 +1,12 @@
-using System;
 using System.Collections.Generic;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
-using Tekla.Structures;
-using DB = Tekla.Structures.Datatype;
 using System.Linq;
 using WelriVo.Common;
 using Model = Tekla.Structures.Model;
-using O = System.Object;
 
 using Part = Tekla.Structures.Model.Part;
-using PartAttributes = WelriVo.ConnectionXData.PartAttributes;
 using Math = System.Math;
-using File = System.IO.File;
-using IO = System.IO;
-using XS = System.Xml.Serialization;
-using DV = System.Drawing.Drawing2D.DashStyle;
-using System.Windows.Media.Media3D;
-using System.Runtime.CompilerServices;
-using System.Windows.Media;
-using System.Media;
 
 namespace WelriVo
 {

@@ -1,6 +1,5 @@
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using System.Collections;
 using System.Collections.Generic;
 using WelriVo.Common;
 

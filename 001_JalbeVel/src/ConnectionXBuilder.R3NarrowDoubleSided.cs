@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Linq;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using WelriVo.Common;
-using Tekla.Structures;
 using static WelriVo.Common.AiscTables;
 
 namespace WelriVo

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using WelriVo.Common;

@@ -1,10 +1,7 @@
 using WelriVo.Common;
 using System;
-using System.Linq;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using static WelriVo.ConnectionXBuilder;
-using Beam = Tekla.Structures.Model.Beam;
 using Line = Tekla.Structures.Geometry3d.Line;
 using Point = Tekla.Structures.Geometry3d.Point;
 

@@ -1,23 +1,16 @@
 using System;
 using System.Collections.Generic;
 
-using System.Windows;
 using System.Windows.Forms;
 using Tekla.Structures;
 using Tekla.Structures.Plugins;
-using TSM = Tekla.Structures.Model;
-using TCD = Tekla.Structures.Dialog;
-using TSD = Tekla.Structures.Datatype;
-using TSG = Tekla.Structures.Geometry3d;
 
 using System.Linq;
-using System.Collections;
 using WelriVo.Common;
 using Point = Tekla.Structures.Geometry3d.Point;
 using Vector = Tekla.Structures.Geometry3d.Vector;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using Tekla.Structures.Dialog.UIControls;
 
 
 

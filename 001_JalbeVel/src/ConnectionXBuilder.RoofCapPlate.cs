@@ -1,10 +1,8 @@
 using WelriVo.Common;
 using System;
-using System.Linq;
 using Tekla.Structures.Geometry3d;
 using T3D = Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using T = Tekla.Structures;
 namespace WelriVo
 {
     public partial class ConnectionXBuilder

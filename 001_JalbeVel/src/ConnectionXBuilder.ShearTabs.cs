@@ -1,18 +1,11 @@
-using Microsoft.Win32;
 using System;
-using System.Linq;
-using System.Net.NetworkInformation;
-using System.Runtime.InteropServices.WindowsRuntime;
 using Tekla.Structures.Datatype;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using Tekla.Structures.Plugins;
 using WelriVo.Common;
 using static WelriVo.Common.Tools;
-using static System.Net.Mime.MediaTypeNames;
 using BaseWeld = Tekla.Structures.Model.BaseWeld;
 using Chamfer = Tekla.Structures.Model.Chamfer;
-using ContourPlate = Tekla.Structures.Model.ContourPlate;
 using GeometricPlane = Tekla.Structures.Geometry3d.GeometricPlane;
 using Line = Tekla.Structures.Geometry3d.Line;
 

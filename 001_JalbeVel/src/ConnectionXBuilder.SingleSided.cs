@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
-using System.Windows.Forms;
 using WelriVo.Common;
 using Model = Tekla.Structures.Model;
-using Tekla.Structures;
 using System.Linq;
 
 namespace WelriVo

@@ -1,15 +1,8 @@
 using System;
-using System.Linq;
-using Tek = Tekla.Structures;
-using Tsp = Tekla.Structures.Plugins;
 using Tsm = Tekla.Structures.Model;
 using Tsmp = Tekla.Structures.Model.Position;
-using Tsdt = Tekla.Structures.Datatype;
 using Tsg3d = Tekla.Structures.Geometry3d;
-using WelriVo.Common;
 using Extensions = WelriVo.Common.Extensions;
-using MessageBox = System.Windows.MessageBox;
-using Microsoft.Win32;
 
 namespace WelriVo
 {

@@ -1,17 +1,13 @@
 namespace WelriVo
 {
-    using WelriVo;
     using WelriVo.Common;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
-    using Tekla.Structures.Datatype;
     using Tekla.Structures.Geometry3d;
     using Tekla.Structures.Model;
-    using Tekla.Structures.Plugins;
-    using Line = Tekla.Structures.Geometry3d.Line;
     using Point = Tekla.Structures.Geometry3d.Point;
 
     public partial class ConnectionXBuilder

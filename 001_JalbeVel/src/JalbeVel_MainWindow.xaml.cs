@@ -1,13 +1,8 @@
 using System;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Interop;
-using System.Windows.Threading;
-using System.Xml.Serialization;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
-using Cm = Tekla.Structures.Geometry3d.CoordinateSystem;
 
 namespace WelriVo
 {

@@ -1,6 +1,5 @@
 namespace RalriVan
 {
-  using System;
   using System.Globalization;
   using System.IO;
   using System.Text;

@@ -1,9 +1,6 @@
 using System;
-using static System.Collections.Specialized.BitVector32;
 using System.Windows;
 using Microsoft.VisualBasic.ApplicationServices;
-using System.Windows.Forms;
-using Application = System.Windows.Application;
 using Tekla.Structures;
 
 namespace RalriVan

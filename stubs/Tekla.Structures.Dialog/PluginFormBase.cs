@@ -2,7 +2,6 @@
 // tied to plug-in attributes by name through structuresExtender. The host's part (handing the values to the plug-in
 // on Apply) is not here.
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace Tekla.Structures.Dialog

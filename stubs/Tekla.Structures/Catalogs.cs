@@ -1,6 +1,5 @@
 // Stand-in for Tekla Structures' profile catalog (Tekla.Structures.Catalogs): I profiles from profiles.txt beside
 // this assembly.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,7 +1,6 @@
 // Stand-in for Tekla Structures' Tekla.Structures.Model.Operations: macros are not run, a report is printed.
 using System;
 using System.IO;
-using Tekla.Structures.Model;
 
 namespace Tekla.Structures.Model.Operations
 {

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;

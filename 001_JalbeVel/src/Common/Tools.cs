@@ -1,9 +1,7 @@
 using Tekla.Structures.Model;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using Tekla.Structures.Geometry3d;
 using TeklaModel = Tekla.Structures.Model;
 
