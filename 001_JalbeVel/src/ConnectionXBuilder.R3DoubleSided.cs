@@ -5,8 +5,6 @@ using WelriVo.Common;
 
 namespace WelriVo
 {
-    using ConnXPart = ConnectionXBuilder.PartCategory;
-
     public partial class ConnectionXBuilder
     {
         /// <summary>
@@ -213,10 +211,10 @@ namespace WelriVo
             Part R3TPRight2 = null;
             if (!IsSlopedCxn)
             {
-                R3TPRight1 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, 1), b1p, b2p, data.GetPartAttributes(beamIndex, ConnXPart.CoverPlate), data.DF_Roof_Cap);
-                R3TPRight2 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, -1), b1p, b2p, data.GetPartAttributes(beamIndex, ConnXPart.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(R3TPRight2, ConnXPart.CoverPlate, beamIndex, 0);
-                partIndex.AddPlate(R3TPRight1, ConnXPart.CoverPlate, beamIndex, 1);
+                R3TPRight1 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, 1), b1p, b2p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                R3TPRight2 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, -1), b1p, b2p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(R3TPRight2, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(R3TPRight1, PartCategory.CoverPlate, beamIndex, 1);
 
                 stiffColPlane2 = (data.DF_Roof_Cap == 0) ? beamTopFlangeRCustom : beamTopFlangeL1.Offset(-1 * b1p.T7);
                 stiffColPlane = beamBotFlangeRCustom;
@@ -245,16 +243,16 @@ namespace WelriVo
                 botBeamSetback1 = Distance.PointToPoint(Intersection.LineToPlane(Intersection.PlaneToPlane(beam2BotFlangePlane, beamFrontPlaneBot), colTopFlangePlane), Intersection.LineToPlane(Intersection.PlaneToPlane(beam2BotFlangePlane, beamBackPlaneBot), colTopFlangePlane));
 
                 stiffColPlane2 = new GeometricPlane(p1, new Vector(p2 - p1), topVect);
-                R3TPRight1 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, topVect, b1p, data.GetPartAttributes(beamIndex, ConnXPart.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(R3TPRight1, ConnXPart.CoverPlate, beamIndex, 1);
+                R3TPRight1 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, topVect, b1p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(R3TPRight1, PartCategory.CoverPlate, beamIndex, 1);
 
                 p1 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopFlangeRCustom, beamFrontPlaneBot), colBotFlangePlane);
                 p2 = Intersection.LineToPlane(Intersection.PlaneToPlane(beam2TopFlangeLCustom, beamBackPlaneBot), colBotFlangePlane);
                 p3 = Intersection.LineToPlane(Intersection.PlaneToPlane(beam2BotFlangeLCustom, beamBackPlaneBot), colBotFlangePlane);
                 p4 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamBotFlangeRCustom, beamFrontPlaneBot), colBotFlangePlane);
                 stiffColPlane = new GeometricPlane(p4, new Vector(p3 - p4), botVect);
-                R3TPRight2 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, botVect, b1p, data.GetPartAttributes(beamIndex, ConnXPart.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(R3TPRight2, ConnXPart.CoverPlate, beamIndex, 0);
+                R3TPRight2 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, botVect, b1p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(R3TPRight2, PartCategory.CoverPlate, beamIndex, 0);
 
             }
 
@@ -262,10 +260,10 @@ namespace WelriVo
             bool IsTop = false;
 
             workPlaneTool.SetPlane(topPlateCS);
-            ConnectionXData.PartAttributes topTopPlateAttributes = data.GetPartAttributes(beamIndex, ConnXPart.TopPlate);
+            ConnectionXData.PartAttributes topTopPlateAttributes = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
             double topPlateWidth = topBoltOffset;
             double topPlateLength = b1p.Edge3;
-            ConnectionXData.PartAttributes btmTopPlateAttributes = data.GetPartAttributes(beam2Index, ConnXPart.TopPlate);
+            ConnectionXData.PartAttributes btmTopPlateAttributes = data.GetPartAttributes(beam2Index, PartCategory.TopPlate);
 
             if (IsRoofCap)
             {
@@ -273,7 +271,7 @@ namespace WelriVo
                 workPlaneTool.SetPlane(topPlateCS);
 
                 Create_R3_RoofCapPlate(column, beam, beam2, true, columnHeight, topBoltOffset_Oversize, topPlateLength, govBoltEdgeDistance_ShortSlot, beam2GovBoltEdgeDistance_ShortSlot, b1p, b2p, topTopPlateAttributes, columnFlangeWidth, topBoltOffset, govBoltEdgeDistance_Oversize, boltTemplate_TBOversize, true, beamIndex, beam2Index, beamTopFlangePlane, bDiffTopMPB);
-                Part tPlate = partIndex.GetPlate(ConnXPart.RoofCapPlate, 0, 0);
+                Part tPlate = partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
                 Point point = new Point(0, 0, 0);
                 Common.Tools.CreateFitting(column, new GeometricPlane(point, new Vector(0, 0, 100)));
                 CreateRoofCapColumnWelds(column, beam, tPlate, beamTopFlangePlane, b1p, 0, columnHeight);
@@ -308,7 +306,7 @@ namespace WelriVo
             }
 
             workPlaneTool.SetPlane(botPlateCS);
-            ConnectionXData.PartAttributes botTopPlateAttributes = data.GetPartAttributes(beamIndex, ConnXPart.BtmPlate);
+            ConnectionXData.PartAttributes botTopPlateAttributes = data.GetPartAttributes(beamIndex, PartCategory.BtmPlate);
 
             IsTop = false;
             topPlateWidth = b1p.Edge2;
@@ -321,7 +319,7 @@ namespace WelriVo
 
             workPlaneTool.SetPlane(botPlateCSRight);
 
-            ConnectionXData.PartAttributes btmBotPlateAttributes = data.GetPartAttributes(beam2Index, ConnXPart.BtmPlate);
+            ConnectionXData.PartAttributes btmBotPlateAttributes = data.GetPartAttributes(beam2Index, PartCategory.BtmPlate);
             IsTop = false;
             topPlateWidth = b2p.Edge2;
 
@@ -338,14 +336,14 @@ namespace WelriVo
 
             GeometricPlane beamWebPlane = Common.Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
 
-            ConnectionXData.PartAttributes shearTabAttributes = data.GetPartAttributes(beamIndex, ConnXPart.ShearTab);
+            ConnectionXData.PartAttributes shearTabAttributes = data.GetPartAttributes(beamIndex, PartCategory.ShearTab);
             bool tabOnFrontSide = shearTabOnFrontSide;
 
             double edgeDist = b1p.Edge4;
             double cutDist = b1p.ShearTabSpacing;
 
             Part mainShearTab = Create_R3_MainShearTab(beam, beamWebPlane, b1Width, tabOnFrontSide, edgeDist, topBoltOffset, cutDist, b1p, shearTabAttributes, boltTemplate_TBStandard, IsRoofCap);
-            partIndex.AddPlate(mainShearTab, ConnXPart.ShearTab, beamIndex, 0);
+            partIndex.AddPlate(mainShearTab, PartCategory.ShearTab, beamIndex, 0);
             workPlaneTool.RestorePlane();
 
             Vector totalShearPlateOffset2 = 0.5 * new Vector(ptBRB + ptBRT);
@@ -353,13 +351,13 @@ namespace WelriVo
 
             beamWebPlane = Common.Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
 
-            ConnectionXData.PartAttributes shearTabAttributes2 = data.GetPartAttributes(beam2Index, ConnXPart.ShearTab);
+            ConnectionXData.PartAttributes shearTabAttributes2 = data.GetPartAttributes(beam2Index, PartCategory.ShearTab);
 
             tabOnFrontSide = !shearTabOnFrontSide;
             edgeDist = b2p.Edge4;
             cutDist = b2p.ShearTabSpacing;
             Part mainShearTab2 = Create_R3_MainShearTab(beam2, beamWebPlane, b2Width, tabOnFrontSide, edgeDist, beam2TopBoltOffset, cutDist, b2p, shearTabAttributes2, boltTemplate2_TBStandard, IsRoofCap);
-            partIndex.AddPlate(mainShearTab2, ConnXPart.ShearTab, beam2Index, 0);
+            partIndex.AddPlate(mainShearTab2, PartCategory.ShearTab, beam2Index, 0);
             workPlaneTool.RestorePlane();
 
             // dimension for column shear plate setback
@@ -367,7 +365,7 @@ namespace WelriVo
             {
                 double R3SPThk = b1p.T4;
                 double R3SPHThk = 0.5 * R3SPThk;
-                ConnectionXData.PartAttributes r3ShearPlateProperties = data.GetPartAttributes(beamIndex, ConnXPart.R3TopShearPlate);
+                ConnectionXData.PartAttributes r3ShearPlateProperties = data.GetPartAttributes(beamIndex, PartCategory.R3TopShearPlate);
                 double R3SPKr = data.DF_ChamfK;
                 double R3SPKr1 = data.DF_ChamfK1;
                 double R3SPZr1 = data.DF_ChamfTol1;
@@ -378,11 +376,11 @@ namespace WelriVo
                     if (!IsRoofCap)
                     {
                         IList<Part> R3TopStiffenerPlates = CreateStiffenerPlates(column, stiffColPlane2.Offset(R3SPHThk), b1p, r3ShearPlateProperties, R3SPKr, R3SPKr1, R3SPZr1, columnHeight, R3SPThk);
-                        partIndex.AddPlates(R3TopStiffenerPlates, ConnXPart.R3TopShearPlate, beamIndex);
+                        partIndex.AddPlates(R3TopStiffenerPlates, PartCategory.R3TopShearPlate, beamIndex);
                     }
 
                     IList<Part> R3BottomStiffenerPlates = CreateStiffenerPlates(column, stiffColPlane.Offset(R3SPHThk), b1p, r3ShearPlateProperties, R3SPKr, R3SPKr1, R3SPZr1, columnHeight, R3SPThk);
-                    partIndex.AddPlates(R3BottomStiffenerPlates, ConnXPart.R3BtmShearPlate, beamIndex);
+                    partIndex.AddPlates(R3BottomStiffenerPlates, PartCategory.R3BtmShearPlate, beamIndex);
                 }
             }
         }

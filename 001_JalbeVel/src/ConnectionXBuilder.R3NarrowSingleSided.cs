@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using WelriVo.Common;
-using DFAiscTables = WelriVo.Common.AiscTables;
 
 namespace WelriVo
 {
@@ -120,18 +119,18 @@ namespace WelriVo
             BoltArray bolts;
             double e4;
             double e5;
-            bolts = data.GetBoltTemplate(beamIndex,out e4, out e5, false, DFAiscTables.HoleType.Standard);
+            bolts = data.GetBoltTemplate(beamIndex,out e4, out e5, false, AiscTables.HoleType.Standard);
             bool boltsEnabled = false;
 
             BoltArray bolts2;
             double e4_1;
             double e5_1;
-            bolts2 = data.GetBoltTemplate(beamIndex, out e4_1, out e5_1, boltsEnabled, DFAiscTables.HoleType.Oversize);
+            bolts2 = data.GetBoltTemplate(beamIndex, out e4_1, out e5_1, boltsEnabled, AiscTables.HoleType.Oversize);
 
             BoltArray bolts3;
             double e4_2;
             double e5_2;
-            bolts3 = data.GetBoltTemplate(beamIndex, out e4_2, out e5_2, boltsEnabled, DFAiscTables.HoleType.ShortSlot);
+            bolts3 = data.GetBoltTemplate(beamIndex, out e4_2, out e5_2, boltsEnabled, AiscTables.HoleType.ShortSlot);
 
             bool capSideMPB = DiffTopMPB;
 
