@@ -13,21 +13,11 @@ namespace WelriVo
     [PositionType(PositionTypeEnum.COLLISION_PLANE)]
     public class ConnectionX : ConnectionBase
     {
-        private Model _Model;
-        private Model _model
-        {
-            get => _Model;
-            set => _Model = value;
-        }
+        private Model _model;
 
         public const string Name = "PridaNix_Conn";
 
-        private ConnectionXData _Data;
-        private ConnectionXData Data
-        {
-            get => _Data;
-            set => _Data = value;
-        }
+        private ConnectionXData Data { get; set; }
 
         public ConnectionX(ConnectionXData data)
         {

@@ -286,13 +286,13 @@ namespace WelriVo
 
                 if (IsCopyOfContPlt)
                 {
-                    ps = poin1 - (Point)(yAxis.GetNormal() * dist);
+                    ps = poin1 - yAxis.GetNormal() * dist;
                 }
                 else
                 {
-                    ps = continuosPlt.StartPoint - (Point)(yAxis.GetNormal() * weldStartHoldback);
+                    ps = continuosPlt.StartPoint - yAxis.GetNormal() * weldStartHoldback;
                 }
-                pe = continuosPlt.EndPoint + (Point)(yAxis.GetNormal() * beam1weldEndHoldback);
+                pe = continuosPlt.EndPoint + yAxis.GetNormal() * beam1weldEndHoldback;
 
                 point = new[]
                 {

@@ -15,14 +15,12 @@ namespace WelriVo
 
         private void CreateDoubleSidedCXN(Model.Beam column, Model.Beam beam, int beamIndex, Model.Beam beam2, int beam2Index)
         {
-            bool diffTopMP = this.DiffTopMPB;
-            bool erectAid = this.ErectionAid;
             ConnectionXData.Parameters p = this.data.GetParameters(beamIndex);
             ConnectionXData.Parameters p2 = this.data.GetParameters(beam2Index);
 
 			// Get top MP flange P location parameters
-			var P = diffTopMP ? p.PTop : p.P;
-			var P2 = diffTopMP ? p2.PTop : p2.P;
+			var P = this.DiffTopMPB ? p.PTop : p.P;
+			var P2 = this.DiffTopMPB ? p2.PTop : p2.P;
 
             var cs = beam.GetCoordinateSystem();
 			var cs2 = beam2.GetCoordinateSystem();
@@ -240,8 +238,8 @@ namespace WelriVo
 			var tbt = boltTemplateOversized.Clone();
 			tbt.BoltType = BoltGroup.BoltTypeEnum.BOLT_TYPE_SITE;
 			
-            var topFusePlateL = CreateTopFusePlate(beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, diffTopMP, erectAid);
-			var topFusePlateR = CreateTopFusePlate(beam, false, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, diffTopMP, erectAid);
+            var topFusePlateL = CreateTopFusePlate(beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, this.DiffTopMPB, this.ErectionAid);
+			var topFusePlateR = CreateTopFusePlate(beam, false, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, p, tfp, boltTemplateShortSlot, tbt, this.DiffTopMPB, this.ErectionAid);
 			this.partIndex.AddPlate(topFusePlateL, PartCategory.TopFusePlate, beamIndex, 0);
 			this.partIndex.AddPlate(topFusePlateR, PartCategory.TopFusePlate, beamIndex, 1);
 
@@ -258,8 +256,8 @@ namespace WelriVo
             var tfp2 = this.data.GetPartAttributes(beam2Index, PartCategory.TopFusePlate);
 			var topFuseEdge32 = p2.Edge3;
 
-            var topFusePlateL2 = CreateTopFusePlate(beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, diffTopMP, erectAid);
-			var topFusePlateR2 = CreateTopFusePlate(beam2, false, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, diffTopMP, erectAid);
+            var topFusePlateL2 = CreateTopFusePlate(beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, this.DiffTopMPB, this.ErectionAid);
+			var topFusePlateR2 = CreateTopFusePlate(beam2, false, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, p2, tfp2, boltTemplateShortSlot2, tbtL, this.DiffTopMPB, this.ErectionAid);
 			this.partIndex.AddPlate(topFusePlateL2, PartCategory.TopFusePlate, beam2Index, 0);
 			
             this.partIndex.AddPlate(topFusePlateR2, PartCategory.TopFusePlate, beam2Index, 1);
@@ -269,7 +267,7 @@ namespace WelriVo
 
             Model.Part bridgePlate = null;
 			Model.Part bridgePlate2 = null;
-			var tolVal1 = Math.Max(0, (double)this.data.DF_ChamfTol2);
+			var tolVal1 = Math.Max(0, this.data.DF_ChamfTol2);
 			var maxFlangeWt1 = Math.Min(p.W2, 25.4);
 
             if (this.IsRoofCap)
@@ -278,7 +276,7 @@ namespace WelriVo
                 this.workPlaneTool.SetPlane(workPlane1);
                 var primaryPlane1 = Tools.GetLocalExtremaPlane(primary, new Vector(-1, 0, 0));
 				var primaryPlane2 = Tools.GetLocalExtremaPlane(primary, new Vector(1, 0, 0));
-				this.CreateRoofCapPlate(column, beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, dist2ycShortSlot, p, p2, tecp, columnWidth, dist1x, dist1ycOversized, tbt, true, beamIndex, beamPlane1, diffTopMP);
+				this.CreateRoofCapPlate(column, beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, dist2ycShortSlot, p, p2, tecp, columnWidth, dist1x, dist1ycOversized, tbt, true, beamIndex, beamPlane1, this.DiffTopMPB);
                 
                 var roofCapPlate = this.partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
 
@@ -288,7 +286,7 @@ namespace WelriVo
                 this.workPlaneTool.RestorePlane();
                 this.workPlaneTool.SetPlane(workPlane3);
 
-				this.CreateRoofCapPlate(column, beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, dist2ycShortSlot, p2, p2, tecp2, columnWidth, dist2x, dist2ycOversized, minimalFlangeBoltTemplate, true, beam2Index, beamPlane2, diffTopMP);
+				this.CreateRoofCapPlate(column, beam2, true, columnDepth, dist2xOversized, topFuseEdge32, dist2ycShortSlot, dist2ycShortSlot, p2, p2, tecp2, columnWidth, dist2x, dist2ycOversized, minimalFlangeBoltTemplate, true, beam2Index, beamPlane2, this.DiffTopMPB);
 
                 var fittingPoint = new Point(0, 0, -p.T6);
 				Tools.CreateFitting(column, new GeometricPlane(fittingPoint, new Vector(0, 0, 100)));
@@ -312,8 +310,8 @@ namespace WelriVo
 				}
 				
                 // Create end continuation flange plates at non primary beam
-				var flippable1 = this.CreateExtContinuationPlates(beamIndex, topFusePlateL, true, true, columnDepth, columnWidth, dist1x, dist1ycOversized, tecp, tbt, -flipLocVal1, -flipLocVal2, false, true, dist1, 0.0, diffTopMP, dist2x, dist2ycOversized);
-                var flippable2 = this.CreateExtContinuationPlates(beamIndex, topFusePlateR, false, true, columnDepth, columnWidth, dist1x, dist1ycOversized, tecp, tbt, -flipLocVal1, -flipLocVal2, false, true, dist1, 0.0, diffTopMP, dist2x, dist2ycOversized);
+				var flippable1 = this.CreateExtContinuationPlates(beamIndex, topFusePlateL, true, true, columnDepth, columnWidth, dist1x, dist1ycOversized, tecp, tbt, -flipLocVal1, -flipLocVal2, false, true, dist1, 0.0, this.DiffTopMPB, dist2x, dist2ycOversized);
+                var flippable2 = this.CreateExtContinuationPlates(beamIndex, topFusePlateR, false, true, columnDepth, columnWidth, dist1x, dist1ycOversized, tecp, tbt, -flipLocVal1, -flipLocVal2, false, true, dist1, 0.0, this.DiffTopMPB, dist2x, dist2ycOversized);
                 this.workPlaneTool.RestorePlane();
 				
                 // Create Bridge Plates
@@ -323,8 +321,8 @@ namespace WelriVo
 
                 minimalFlangeBoltTemplate = p2.F3 < 0.01 ? boltTemplate2 : tbtL;
 
-				var flippable3 = this.CreateExtContinuationPlates(beam2Index, topFusePlateR2, true, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + maxFlangeWt1, diffTopMP, null, null);
-                var flippable4 = this.CreateExtContinuationPlates(beam2Index, topFusePlateL2, false, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + maxFlangeWt1, diffTopMP, null, null);
+				var flippable3 = this.CreateExtContinuationPlates(beam2Index, topFusePlateR2, true, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + maxFlangeWt1, this.DiffTopMPB, null, null);
+                var flippable4 = this.CreateExtContinuationPlates(beam2Index, topFusePlateL2, false, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + maxFlangeWt1, this.DiffTopMPB, null, null);
                 this.workPlaneTool.RestorePlane();
             }
 

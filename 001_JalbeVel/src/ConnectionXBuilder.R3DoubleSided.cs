@@ -43,9 +43,6 @@ namespace WelriVo
             bool beam2SlopeIsUp =
                 Common.Tools.IsBeamSlopeUpward(beam2, column);
 
-            // check if using different MPB values at the top and bottom flanges
-            bool bDiffTopMPB = DiffTopMPB;
-
             CoordinateSystem csColumn = column.GetCoordinateSystem();
             AABB extremaColumn = Common.Tools.GetLocalExtrema(column);
             double columnHeight = extremaColumn.MaxPoint.Z - extremaColumn.MinPoint.Z;
@@ -270,7 +267,7 @@ namespace WelriVo
                 workPlaneTool.RestorePlane();
                 workPlaneTool.SetPlane(topPlateCS);
 
-                Create_R3_RoofCapPlate(column, beam, beam2, true, columnHeight, topBoltOffset_Oversize, topPlateLength, govBoltEdgeDistance_ShortSlot, beam2GovBoltEdgeDistance_ShortSlot, b1p, b2p, topTopPlateAttributes, columnFlangeWidth, topBoltOffset, govBoltEdgeDistance_Oversize, boltTemplate_TBOversize, true, beamIndex, beam2Index, beamTopFlangePlane, bDiffTopMPB);
+                Create_R3_RoofCapPlate(column, beam, beam2, true, columnHeight, topBoltOffset_Oversize, topPlateLength, govBoltEdgeDistance_ShortSlot, beam2GovBoltEdgeDistance_ShortSlot, b1p, b2p, topTopPlateAttributes, columnFlangeWidth, topBoltOffset, govBoltEdgeDistance_Oversize, boltTemplate_TBOversize, true, beamIndex, beam2Index, beamTopFlangePlane, DiffTopMPB);
                 Part tPlate = partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
                 Point point = new Point(0, 0, 0);
                 Common.Tools.CreateFitting(column, new GeometricPlane(point, new Vector(0, 0, 100)));
@@ -288,7 +285,7 @@ namespace WelriVo
                 topPlateWidth = b1p.Edge2;
 
                 Part extPlate = CreateTopBotPlate(beam, beamIndex, IsTop, b1p, b2p, columnHeight, columnFlangeWidth, topPlateWidth, govBoltEdgeDistance_Oversize, topTopPlateAttributes, boltTemplate_TBOversize, topBeamSetback2,
-                    b1p.WExtLeft, b1p.LExtLeft, bDiffTopMPB, IsCloseJoinBeamIsHigher, csColumn, beamTopFlangePlane, beam2TopFlangePlane, ptBLT, ptBRT,
+                    b1p.WExtLeft, b1p.LExtLeft, DiffTopMPB, IsCloseJoinBeamIsHigher, csColumn, beamTopFlangePlane, beam2TopFlangePlane, ptBLT, ptBRT,
                     beam1, primary, beam1End, csBeam1, beamSlopeIsUp);
 
                 workPlaneTool.RestorePlane();
@@ -299,7 +296,7 @@ namespace WelriVo
                 topPlateWidth = b2p.Edge2;
 
                 Part extPlate1 = CreateTopBotPlate(beam2, beam2Index, IsTop, b2p, b1p, columnHeight, columnFlangeWidth, topPlateWidth, beam2GovBoltEdgeDistance_Oversize, btmTopPlateAttributes, boltTemplate2_TBOversize, botBeamSetback2, b2p.WExtLeft, b2p.LExtLeft,
-                    bDiffTopMPB, IsCloseJoinBeamIsHigher, csColumn, beamTopFlangePlane, beam2TopFlangePlane, ptBLT, ptBRT, this.beam2, primary,
+                    DiffTopMPB, IsCloseJoinBeamIsHigher, csColumn, beamTopFlangePlane, beam2TopFlangePlane, ptBLT, ptBRT, this.beam2, primary,
                     beam2End, csBeam2, beam2SlopeIsUp);
 
                 workPlaneTool.RestorePlane();
@@ -311,7 +308,7 @@ namespace WelriVo
             IsTop = false;
             topPlateWidth = b1p.Edge2;
 
-            Part R3BP = CreateTopBotPlate(beam, beamIndex, IsTop, b1p, b2p, columnHeight, columnFlangeWidth, topPlateWidth, govBoltEdgeDistance_Oversize, botTopPlateAttributes, boltTemplate_TBOversize, topBeamSetback1, 0, 0, bDiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
+            Part R3BP = CreateTopBotPlate(beam, beamIndex, IsTop, b1p, b2p, columnHeight, columnFlangeWidth, topPlateWidth, govBoltEdgeDistance_Oversize, botTopPlateAttributes, boltTemplate_TBOversize, topBeamSetback1, 0, 0, DiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
                  beamBotFlangePlane, beam2BotFlangePlane, ptBLB, ptBRB, beam1, primary,
                  beam1End, csBeam1, beamSlopeIsUp);
 
@@ -323,7 +320,7 @@ namespace WelriVo
             IsTop = false;
             topPlateWidth = b2p.Edge2;
 
-            Part R3TopPlate2 = CreateTopBotPlate(beam2, beam2Index, IsTop, b2p, b1p, columnHeight, columnFlangeWidth, topPlateWidth, beam2GovBoltEdgeDistance_Oversize, btmBotPlateAttributes, boltTemplate2_TBOversize, botBeamSetback1, 0, 0, bDiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
+            Part R3TopPlate2 = CreateTopBotPlate(beam2, beam2Index, IsTop, b2p, b1p, columnHeight, columnFlangeWidth, topPlateWidth, beam2GovBoltEdgeDistance_Oversize, btmBotPlateAttributes, boltTemplate2_TBOversize, botBeamSetback1, 0, 0, DiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
                  beamBotFlangePlane, beam2BotFlangePlane, ptBLB, ptBRB, this.beam2, primary,
                   beam2End, csBeam2, beam2SlopeIsUp);
 

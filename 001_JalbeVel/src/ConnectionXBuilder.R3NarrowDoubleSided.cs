@@ -24,7 +24,6 @@ namespace WelriVo
             Vector bvecr1 = bcsrb.AxisX.X < 0 ? bcsrb.AxisX : -1 * bcsrb.AxisX;
             bool leftSlopeUp = WelriVo.Common.Tools.IsBeamSlopeUpward(beam, column, 0);
             bool rightSlopeUp = WelriVo.Common.Tools.IsBeamSlopeUpward(beam2, column, 0);
-            bool diff = DiffTopMPB;
             var csc = column.GetCoordinateSystem();
             
             var bb1 = WelriVo.Common.Tools.GetLocalExtrema(column);
@@ -240,7 +239,7 @@ namespace WelriVo
                 workPlaneTool.SetPlane(plate_cs);
                 Create_R3_RoofCapPlate(column, beam, beam2, true, column_height,
                     boltlength_l1, hole_divider, boltwidth_l2, boltwidth_r2, lp, rp, topPlateAttributes, column_depth,
-                    boltlength_l, boltwidth_l1, bolttemplatel1, true, beamIndex, beam2Index, page1b, diff);
+                    boltlength_l, boltwidth_l1, bolttemplatel1, true, beamIndex, beam2Index, page1b, DiffTopMPB);
 
                 var plate = partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
                 Tekla.Structures.Geometry3d.Point plan_origin = new Tekla.Structures.Geometry3d.Point(0, 0, 0);
@@ -258,7 +257,7 @@ namespace WelriVo
                 oversample2 = true;
                 w2_topplate = lp.Edge2;
                 var rtopplate = CreateR3NarrowTopBotPlate(beam, beamIndex, oversample2, lp, rp, column_height - (lp.W1 * 2), column_depth,
-                    w2_topplate, boltwidth_l1, topPlateAttributes, bolttemplatel1, attribpage1x, lp.WExtLeft, lp.LExtLeft, diff, column, bvecl1);
+                    w2_topplate, boltwidth_l1, topPlateAttributes, bolttemplatel1, attribpage1x, lp.WExtLeft, lp.LExtLeft, DiffTopMPB, column, bvecl1);
 
 
                 workPlaneTool.RestorePlane();
@@ -267,7 +266,7 @@ namespace WelriVo
                 oversample2 = true;
                 w2_topplate = rp.Edge2;
                 var rtopplate1 = CreateR3NarrowTopBotPlate(beam2, beam2Index, oversample2, rp, lp, column_height - (lp.W1 * 2), column_depth,
-                    w2_topplate, boltwidth_r1, topPlateAttributes2, bolttemplatel21, attribpage3x, rp.WExtLeft, rp.LExtLeft, diff, column, bvecr1);
+                    w2_topplate, boltwidth_r1, topPlateAttributes2, bolttemplatel21, attribpage3x, rp.WExtLeft, rp.LExtLeft, DiffTopMPB, column, bvecr1);
 
                 workPlaneTool.RestorePlane();
 
@@ -282,7 +281,7 @@ namespace WelriVo
             oversample2 = false;
             w2_topplate = lp.Edge2;
             var botplate = CreateR3NarrowTopBotPlate(beam, beamIndex, oversample2, lp, rp, column_height - (lp.W1 * 2), column_depth,
-                w2_topplate, boltwidth_l1, bottomPlateAttributes, bolttemplatel1, attribpage2x, 0, 0, diff, column, bvecl1);
+                w2_topplate, boltwidth_l1, bottomPlateAttributes, bolttemplatel1, attribpage2x, 0, 0, DiffTopMPB, column, bvecl1);
 
             workPlaneTool.RestorePlane();
 
@@ -294,7 +293,7 @@ namespace WelriVo
             oversample2 = false;
             w2_topplate = rp.Edge2;
             var botplate1 = CreateR3NarrowTopBotPlate(beam2, beam2Index, oversample2, rp, lp, column_height - (lp.W1 * 2), column_depth,
-                w2_topplate, boltwidth_r1, bottomPlateAttributes2, bolttemplatel21, attribpage4x, 0, 0, diff, column, bvecr1);
+                w2_topplate, boltwidth_r1, bottomPlateAttributes2, bolttemplatel21, attribpage4x, 0, 0, DiffTopMPB, column, bvecr1);
 
             workPlaneTool.RestorePlane();
 

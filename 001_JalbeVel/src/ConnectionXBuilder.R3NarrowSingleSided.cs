@@ -132,7 +132,6 @@ namespace WelriVo
             double e5_2;
             bolts3 = data.GetBoltTemplate(beamIndex, out e4_2, out e5_2, boltsEnabled, AiscTables.HoleType.ShortSlot);
 
-            bool capSideMPB = DiffTopMPB;
 
             Part topCoverPlateNear = null;
             Part topCoverPlateFar = null;
@@ -220,7 +219,7 @@ namespace WelriVo
 
             if (IsRoofCap)
             {
-                Create_R3_RoofCapPlate(column, beam, beam, true, colThickness, e4_1, WG1, e5_2, e5_2, parameters, parameters, flangeTopParams, H1orig, e4, e5_1, bolts2, true, beamIndex, beamIndex, beamTopPlane, capSideMPB);
+                Create_R3_RoofCapPlate(column, beam, beam, true, colThickness, e4_1, WG1, e5_2, e5_2, parameters, parameters, flangeTopParams, H1orig, e4, e5_1, bolts2, true, beamIndex, beamIndex, beamTopPlane, DiffTopMPB);
 
                 Part topCapPlate = partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
 
@@ -241,7 +240,7 @@ namespace WelriVo
                         isBtmPlate, parameters, parameters,
                         colThickness - 2 * parameters.W1, H1orig,
                         S3, e5_1, flangeTopParams, bolts2, H2,
-                        parameters.WExtLeft, parameters.LExtLeft, capSideMPB, column,beamNormal);
+                        parameters.WExtLeft, parameters.LExtLeft, DiffTopMPB, column,beamNormal);
 
                 workPlaneTool.RestorePlane();
             }
@@ -259,7 +258,7 @@ namespace WelriVo
                     isBtmPlate, parameters, parameters,
                     colThickness - 2 * parameters.W1, H1orig,
                     S3, e5_1, btmFlangeTopParams, bolts2, H3,
-                    0, 0, capSideMPB, column,beamNormal);
+                    0, 0, DiffTopMPB, column,beamNormal);
 
             workPlaneTool.RestorePlane();
 

@@ -255,7 +255,7 @@ namespace WelriVo
             var shearPlateMid = 0.5 * new Vector(btmHolePoint + topHolesPioint);
 
             workPlaneTool.SetPlane(new CoordinateSystem(
-                (Point)shearPlateMid, n1, new Vector(0, 1000, 0)));
+                shearPlateMid, n1, new Vector(0, 1000, 0)));
             var beamEndPlaneC3 = Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
 
             var shearTabAttributes = data.GetPartAttributes(beamIndex, PartCategory.ShearTab);

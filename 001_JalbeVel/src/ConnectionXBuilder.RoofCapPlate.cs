@@ -22,7 +22,7 @@ namespace WelriVo
             CoordinateSystem Primary_coordinateSystem = column.GetCoordinateSystem();
             Vector normal = centerPlane.Normal.Cross(new Vector(1, 0, 0)).GetNormal();
             Vector norm1 = normal.Cross(centerPlane.Normal).GetNormal();
-            Point origin = (Point)Intersection.LineToPlane(new T3D.Line(Primary_coordinateSystem.Origin, Primary_coordinateSystem.AxisX), centerPlane);
+            Point origin = Intersection.LineToPlane(new T3D.Line(Primary_coordinateSystem.Origin, Primary_coordinateSystem.AxisX), centerPlane);
             double LExtLeft = param.LExtLeft;
             double WExtLeft = param.WExtLeft;
             double LExtRight = twin && beam2param != null ? left ? beam2param.LExtLeft : beam2param.LExtRight : 0;
@@ -137,7 +137,7 @@ namespace WelriVo
                 {
                     CoordinateSystem beamCO = beam.GetCoordinateSystem();
                     GeometricPlane gPlane = new GeometricPlane(Primary_coordinateSystem.Origin, Primary_coordinateSystem.AxisY);
-                    T3D.Point beamFlangeLocation = (T3D.Point)Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, zOffset, 0), new T3D.Point(x3, zOffset, 0)), gPlane);
+                    T3D.Point beamFlangeLocation = Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, zOffset, 0), new T3D.Point(x3, zOffset, 0)), gPlane);
                     if ((N1 > 0 && L1 > 0) || (N2 > 0 && L2 > 0))
                     {
                         //*********Define Top Fuse Plate Points*********
@@ -212,16 +212,16 @@ namespace WelriVo
                 }
                 var verPoints1 = new[]
                 {
-                    (T3D.Point)Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - DF_A1S_Size)),
-                    (T3D.Point)Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - DF_A1S_Size))
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - DF_A1S_Size)),
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - DF_A1S_Size))
                 };
                 var WpTop = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 0, param.W2, Weld2Note);
                 InsertPolyWeld(WpTop, plate, topFuseWeld, verPoints1);
 
                 var verPoints2 = new[]
                 {
-                    (T3D.Point)Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - DF_A1S_Size)),
-                    (T3D.Point)Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - DF_A1S_Size)),
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - DF_A1S_Size)),
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - DF_A1S_Size)),
 
                 };
                 var WpBottom = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 0, param.W2, Weld2Note);
@@ -234,7 +234,7 @@ namespace WelriVo
             oversizeBoltGroup.Hole1 = true;
             var plateNew = partIndex.GetPlate(PartCategory.RoofCapPlate, 0);
             var firstPoint = new Point((P - 1) * spacing + edge, zOffset, 0.0);
-            double num1 = -(param.C1 + param.C2 + (double)(M - 1) * spacing + edge);
+            double num1 = -(param.C1 + param.C2 + (M - 1) * spacing + edge);
             double x5 = firstPoint.X;
             double y3 = (left ? 1.0 : -1.0) * (0.5 * width + param.T1 + param.C5);
             double z = param.T6;

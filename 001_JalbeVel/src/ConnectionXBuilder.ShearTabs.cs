@@ -29,7 +29,7 @@ namespace WelriVo
                     0,
                     beamIndex == 2 ? 0 : 1);
 
-            var pc = p_conn ?? (Part)column;
+            var pc = p_conn ?? column;
 
             var par = data.GetSecParameters(beamIndex, w_bm);
             var att = data.GetPartAttributes(beamIndex, PartCategory.ShearTab);

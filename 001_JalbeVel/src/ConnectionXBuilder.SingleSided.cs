@@ -118,18 +118,15 @@ namespace WelriVo
             Model.BoltArray topBoltTemplate, btmBoltTemplate, mpbCoverPlateTemplate;            
             topBoltTemplate = data.GetBoltTemplate(beamIndex, out double topTopEdge, out double topBtmEdge, false, 
                 Common.AiscTables.HoleType.Standard);
-            bool combinePlates = CombinePlates;
-            btmBoltTemplate = data.GetBoltTemplate(beamIndex, out double btmTopEdge, out double btmBtmEdge, combinePlates, 
+            btmBoltTemplate = data.GetBoltTemplate(beamIndex, out double btmTopEdge, out double btmBtmEdge, CombinePlates, 
                 Common.AiscTables.HoleType.Oversize);            
             mpbCoverPlateTemplate = 
-                data.GetBoltTemplate(beamIndex, out double mpbTop, out double mpbBtm, combinePlates,
+                data.GetBoltTemplate(beamIndex, out double mpbTop, out double mpbBtm, CombinePlates,
                 Common.AiscTables.HoleType.ShortSlot);
             
             Part topShearTab1 = null, topShearTab2 = null;
             Point topMPBOffsetOrigin = Intersection.LineToPlane(new Line(coordSystem.Origin, dirX), beamByBtmPlateOS);            
             Point botMPBOffsetOrigin = Intersection.LineToPlane(new Line(coordSystem.Origin, dirX), beamByTopPlateIP);
-            bool diffTop = DiffTopMPB;
-            bool erectionAid = ErectionAid;
             
             if (!IsSlopedCxn)
             {
@@ -192,9 +189,9 @@ namespace WelriVo
             siteBoltTemplate.BoltType = BoltGroup.BoltTypeEnum.BOLT_TYPE_SITE;
 
             Part topFusePlate1 = CreateTopFusePlate(beam, true, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, parameters,
-                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, DragCond: diffTop, ErectionAid: erectionAid);
+                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, DragCond: DiffTopMPB, ErectionAid: ErectionAid);
             Part topFusePlate2 = CreateTopFusePlate(beam, false, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, parameters,
-                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, DragCond: diffTop, ErectionAid: erectionAid);
+                topFusePltAttribute, mpbCoverPlateTemplate, siteBoltTemplate, DragCond: DiffTopMPB, ErectionAid: ErectionAid);
             partIndex.AddPlate(topFusePlate1, PartCategory.TopFusePlate, beamIndex, 0);
             partIndex.AddPlate(topFusePlate2, PartCategory.TopFusePlate, beamIndex, 1);
             
@@ -210,7 +207,7 @@ namespace WelriVo
             {
                 CreateRoofCapPlate(column, beam, left: true, colFlangeWidth, btmTopEdge, fuseTopEdge, mpbBtm, 
                     mpbBtm, parameters, parameters, topExtContAttrib, camDepth, topTopEdge, btmBtmEdge,
-                    siteBoltTemplate, behind: true, beamIndex, beamTopSide, diffTop);
+                    siteBoltTemplate, behind: true, beamIndex, beamTopSide, DiffTopMPB);
 
                 Part rcPlate = partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);
                 Point fittingCenter = new Point(0, 0, -parameters.T6);
@@ -223,19 +220,19 @@ namespace WelriVo
             }
             else
             {                
-                int pitchCount = (diffTop ? parameters.PTop : parameters.P);
+                int pitchCount = (DiffTopMPB ? parameters.PTop : parameters.P);
                 object leftContPlates = CreateExtContinuationPlates(beamIndex, topFusePlate1, true, true, colFlangeWidth, 
                     camDepth, topTopEdge, btmBtmEdge, 
                     topExtContAttrib, siteBoltTemplate, 
                     narrowPiece, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge + 
                     parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
-                    addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: diffTop);
+                    addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: DiffTopMPB);
                 object rightContPlates = CreateExtContinuationPlates(beamIndex, topFusePlate2, false, true, colFlangeWidth, 
                     camDepth, topTopEdge, btmBtmEdge,
                     topExtContAttrib, siteBoltTemplate, 
                     narrowPiece, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge +
                     parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
-                    addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: diffTop);
+                    addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: DiffTopMPB);
                 workPlaneTool.RestorePlane();
 
                 leftBridgePlate = CreateBridgePlate(beamIndex, column, true, parameters, bridgeAttributes, data.DF_Chamf, beamTopSide,
@@ -280,11 +277,8 @@ namespace WelriVo
             
             var beamFlgExtPlane = Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
             var shearTab1Attribs = data.GetPartAttributes(beamIndex, PartCategory.ShearTab);
-            bool shearTabOnFront1 = shearTabOnFrontSide;
-            double edge41 = parameters.Edge4;
-            double shearTabSpacing1 = parameters.ShearTabSpacing;
-            Part mainShearTab1 = CreateMainShearTab(beam, beamFlgExtPlane, beamDepth, shearTabOnFront1, edge41,
-                topTopEdge, shearTabSpacing1, parameters, shearTab1Attribs, topBoltTemplate, IsRoofCap);
+            Part mainShearTab1 = CreateMainShearTab(beam, beamFlgExtPlane, beamDepth, shearTabOnFrontSide, parameters.Edge4,
+                topTopEdge, parameters.ShearTabSpacing, parameters, shearTab1Attribs, topBoltTemplate, IsRoofCap);
             partIndex.AddPlate(mainShearTab1, PartCategory.ShearTab, beamIndex, 0);
             workPlaneTool.RestorePlane();
 

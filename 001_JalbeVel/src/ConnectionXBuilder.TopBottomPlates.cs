@@ -292,19 +292,18 @@ namespace WelriVo
             var weldPointsArray1 = new Tsg3d.Point[2] { startPt1, endPt2 };
             var weldPointsArray2 = new Tsg3d.Point[2] { startPt3, endPt4 };
 
-            string Notes = Weld2Note;
             var weldObject1 = InitializeSimpleWeld(
                     Tsm.BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 
                     Tsm.BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 
                     BMparam.W2, 
                     BMparam.W2, 
-                    Notes);
+                    Weld2Note);
             var weldObject2 = InitializeSimpleWeld(
                     Tsm.BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 
                     Tsm.BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 
                     BMparam.W2, 
                     BMparam.W2, 
-                    Notes);
+                    Weld2Note);
 
             InsertPolyWeld(weldObject1, containingPlateLeft, plate, weldPointsArray1);
             InsertPolyWeld(weldObject2, containingPlateRight, plate, weldPointsArray2);

@@ -131,7 +131,7 @@ namespace WelriVo
         private static BoltArray InsertBolt(BoltArray boltTemplate, Part partToBeBolted, Part partToBoltTo, Point start, Point end,
                                                               double edgeX, ConnectionXBuilder.Spacing spacingX, double edgeY = 0.0, ConnectionXBuilder.Spacing spacingY = null)
         {
-            BoltArray ba = boltTemplate.Clone() as BoltArray;
+            BoltArray ba = boltTemplate.Clone();
             ba.FirstPosition = start;
             ba.SecondPosition = end;
             ba.StartPointOffset = new Offset { Dx = edgeX, Dy = edgeY, Dz = 0.0 };
@@ -251,7 +251,7 @@ namespace WelriVo
 
             if (ErectionAid)
             {
-                var erectionaidbolt = bolt.Clone() as BoltArray;
+                var erectionaidbolt = bolt.Clone();
                 erectionaidbolt.Washer2 = erectionaidbolt.Washer1 = erectionaidbolt.Washer3 = erectionaidbolt.Nut1 = erectionaidbolt.Nut2 = erectionaidbolt.Bolt = false;
                 erectionaidbolt.Hole2 = erectionaidbolt.Hole1 = false;
                 Point st = new Point(x2 + (param.B1 - param.P1), y5, 0);
@@ -259,7 +259,7 @@ namespace WelriVo
                 InsertBolt(erectionaidbolt, beam, null, st, end, 0, new Spacing(0, 0), 0, null);
 
                 Solid sld = cp.GetSolid();
-                BoltArray oversizeboltnew = param.F3 < 0.01 ? bolt.Clone() as BoltArray : oversizebolt.Clone() as BoltArray;
+                BoltArray oversizeboltnew = param.F3 < 0.01 ? bolt.Clone() : oversizebolt.Clone();
                 oversizeboltnew.Washer2 = oversizeboltnew.Washer1 = oversizeboltnew.Washer3 = oversizeboltnew.Nut1 = oversizeboltnew.Nut2 = oversizeboltnew.Bolt = false;
                 oversizeboltnew.Hole1 = param.F3 < 0.01 ? false : true;
                 double erectAidY = (left ? 1 : -1) * (0.5 * width + param.T1 + param.C5);
@@ -319,7 +319,7 @@ namespace WelriVo
                 if (param.F3 < 0.01)
                     continue;
 
-                BoltArray boltSlot = bolt.Clone() as BoltArray;
+                BoltArray boltSlot = bolt.Clone();
                 boltSlot.Tolerance = param.F6 - 12.7;
                 boltSlot.BoltSize = 12.7;
                 boltSlot.HoleType = BoltGroup.BoltHoleTypeEnum.HOLE_TYPE_SLOTTED;
@@ -340,7 +340,7 @@ namespace WelriVo
                 Ct.AddContourPoint(new ContourPoint(new Point(x3 - bevel, -y2 * yf, 0), new Chamfer()));
                 Ct.AddContourPoint(new ContourPoint(new Point(x3 - bevel, -y1 * yf, 0), new Chamfer()));
 
-                Tekla.Structures.Model.SurfaceTreatment st = SurfaceTreatmentInput(cp, Ct, new Point(x2 + bevel, -y1 * yf, 0), new Point(x3, -y1 * yf, 0), 1.5875);
+                SurfaceTreatmentInput(cp, Ct, new Point(x2 + bevel, -y1 * yf, 0), new Point(x3, -y1 * yf, 0), 1.5875);
             }
             return cp;
         }
@@ -348,7 +348,7 @@ namespace WelriVo
         private static SurfaceTreatment SurfaceTreatmentInput(Part part, Contour c, Point start, Point end, double thickness)
         {
             SurfaceTreatment sur = new SurfaceTreatment();
-            sur.Father = part as ModelObject;
+            sur.Father = part;
             sur.Polygon = c;
             sur.StartPoint = start;
             sur.EndPoint = end;

@@ -22,9 +22,6 @@ namespace WelriVo
 
         private void MainFrame_Loaded(object sender, RoutedEventArgs e)
         {
-            // get resolution
-            double X = GetWindowsScaling();
-
             // set the height/width of the window automatically using the primary monitor resolution as a reference
             Width = Math.Min(Width, 0.625 * SystemParameters.PrimaryScreenWidth);
             Height = Math.Min(Height, 0.875 * SystemParameters.PrimaryScreenHeight);

@@ -79,7 +79,7 @@ public static class Extensions
 
     public static IList<Point> GetInterSections(this Solid solid, Point origin, Vector direction)
     {
-        var results = solid.Intersect(origin - (Point)direction, origin + (Point)direction);
+        var results = solid.Intersect(origin - direction, origin + direction);
         var intersections = new List<Point>();
         foreach (var result in results)
         {
@@ -98,7 +98,7 @@ public static class Extensions
     /// <returns>Plane offset in the direction of the plane's normal.</returns>
     public static GeometricPlane Offset(this GeometricPlane plane, double offset)
         => new(
-            plane.Origin + (Point)(offset * plane.Normal.GetNormal()),
+            plane.Origin + offset * plane.Normal.GetNormal(),
             plane.Normal);
 
     public static Vector UnitX(this CoordinateSystem csys) => csys.AxisX.GetNormal();
@@ -106,9 +106,9 @@ public static class Extensions
     public static Vector UnitZ(this CoordinateSystem csys) => csys.AxisX.Cross(csys.AxisY).GetNormal();
 
     public static Point FromLocal(this CoordinateSystem csys, Point localPoint)
-        => csys.Origin + (Point)(localPoint.X * csys.AxisX.GetNormal())
-                       + (Point)(localPoint.Y * csys.AxisY.GetNormal())
-                       + (Point)(localPoint.Z * UnitZ(csys));
+        => csys.Origin + localPoint.X * csys.AxisX.GetNormal()
+                       + localPoint.Y * csys.AxisY.GetNormal()
+                       + localPoint.Z * UnitZ(csys);
 
     public static Point ToLocal(this CoordinateSystem csys, Point point)
     {

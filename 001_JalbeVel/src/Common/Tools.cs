@@ -88,7 +88,6 @@ namespace WelriVo.Common
         }
         public static double GetBeamSlopeToColumn(Beam beam, Beam column, Vector normal, double beamOffset, double columnOffset)
         {
-            var beamAngle = GetBeamAngleToColumn(beam, column, columnOffset);
             var beamStartTransPlane = GetLocalExtremaPlane(beam, normal).Offset(beamOffset);
             var columnStartTransPlane = GetLocalExtremaPlane(column, new Vector(1, 0, 0)).Offset(columnOffset);
 
