@@ -236,7 +236,7 @@ namespace WelriVo
             GeometricPlane columnleft = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0));
             GeometricPlane columnright = Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
             // W+P
-            double dim = Math.Max(6.35, param.W2);
+            double dim = Math.Max(Tools.MinCapPlateColWeld, param.W2);
             double mp = -param.T5;
             if (param.df_conn_type != 0)
             {

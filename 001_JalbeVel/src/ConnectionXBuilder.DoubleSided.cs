@@ -76,8 +76,8 @@ namespace WelriVo
 			var isSingleSlopedCxn2 = true;
 			if (this.IsSingleSlopedCxn)
 			{
-				isSingleSlopedCxn1 = columnBeamWidth >= 152.0;
-				isSingleSlopedCxn2 = Distance.PointToPoint(Intersection.LineToPlane(new Line(o1.Origin, o1.AxisX), beamPlane3), Intersection.LineToPlane(new Line(o1.Origin, o1.AxisX), beamPlane4)) >= 152.0;
+				isSingleSlopedCxn1 = columnBeamWidth >= Tools.BeamFlangeTolerance;
+				isSingleSlopedCxn2 = Distance.PointToPoint(Intersection.LineToPlane(new Line(o1.Origin, o1.AxisX), beamPlane3), Intersection.LineToPlane(new Line(o1.Origin, o1.AxisX), beamPlane4)) >= Tools.BeamFlangeTolerance;
 			}
 
             // Get max column-side vertical plane -> col plate and beam intersection
@@ -268,7 +268,7 @@ namespace WelriVo
             Model.Part bridgePlate = null;
 			Model.Part bridgePlate2 = null;
 			var tolVal1 = Math.Max(0, this.data.DF_ChamfTol2);
-			var maxFlangeWt1 = Math.Min(p.W2, 25.4);
+			var maxFlangeWt1 = Math.Min(p.W2, AiscTables.OneInch);
 
             if (this.IsRoofCap)
 			{

@@ -83,7 +83,7 @@ namespace WelriVo
             double hCxn = Distance.PointToPoint(Intersection.LineToPlane(new Line(csColumn.Origin, csColumn.AxisX), beamTopFlangePlane), Intersection.LineToPlane(new Line(csColumn.Origin, csColumn.AxisX), beam2TopFlangePlane));
             double rCxn = Distance.PointToPoint(Intersection.LineToPlane(new Line(csColumn.Origin, csColumn.AxisX), beamBotFlangePlane), Intersection.LineToPlane(new Line(csColumn.Origin, csColumn.AxisX), beam2BotFlangePlane));
             bool IsCloseJoinBeamIsHigher, IsCloseJoinBeam2IsHigher;
-            if (hCxn >= 152.0)
+            if (hCxn >= Tools.BeamFlangeTolerance)
             {
                 IsCloseJoinBeamIsHigher = true;
             }
@@ -92,7 +92,7 @@ namespace WelriVo
                 IsCloseJoinBeamIsHigher = false;
             }
 
-            if (rCxn >= 152.0)
+            if (rCxn >= Tools.BeamFlangeTolerance)
             {
                 IsCloseJoinBeam2IsHigher = true;
             }

@@ -209,7 +209,7 @@ namespace WelriVo
             //Create Flange Plate Details
             ConnectionXData.PartAttributes flangeTopParams = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
 
-            double C2 = Math.Min(parameters.W2, 25.4);
+            double C2 = Math.Min(parameters.W2, AiscTables.OneInch);
             double chamfTol2 = Math.Max(0, data.DF_ChamfTol2);
 
 

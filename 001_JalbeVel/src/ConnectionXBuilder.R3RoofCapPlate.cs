@@ -125,7 +125,7 @@ namespace WelriVo
 
             var beamLeftExtremaPlane = Common.Tools.GetLocalExtremaPlane(primary, new Vector(-1, 0, 0));
             var beamRightExtremaPlane = Common.Tools.GetLocalExtremaPlane(primary, new Vector(1, 0, 0));
-            var upto25mm = Math.Min(param.W2, 25.4);
+            var upto25mm = Math.Min(param.W2, AiscTables.OneInch);
             var covP1 = partIndex.GetPlate(PartCategory.CoverPlate, 0, 1);
             var covP2 = partIndex.GetPlate(PartCategory.CoverPlate, 0, 0);
 

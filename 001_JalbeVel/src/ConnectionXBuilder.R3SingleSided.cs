@@ -196,7 +196,7 @@ namespace WelriVo
             var clipTol = stdEdge;
             var clipAttributes = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
 
-            var chipLength = Math.Min(dfData.W2, 25.4);
+            var chipLength = Math.Min(dfData.W2, AiscTables.OneInch);
             var chipHeight = Math.Max(0.0, data.DF_ChamfTol2);
             var chipK = chipLength;
             var chipH = -((dfData.M - 1) * overSpacing + clipTol + dfData.C1 - dfData.C3 + chipLength);

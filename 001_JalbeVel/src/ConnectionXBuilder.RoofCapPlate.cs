@@ -202,7 +202,7 @@ namespace WelriVo
                 #region Welds to cover plates
                 var PlaneVerticalExtrema1 = Tools.GetLocalExtremaPlane(primary, new Vector(-1, 0, 0));
                 var PlaneVerticalExtrema2 = Tools.GetLocalExtremaPlane(primary, new Vector(1, 0, 0));
-                var DF_A1S_Size = Math.Min(param.W2, 25.4);
+                var DF_A1S_Size = Math.Min(param.W2, AiscTables.OneInch);
                 var topFuseWeld = (partIndex.GetPlate(PartCategory.CoverPlate, 0, 1));
                 var topFuseWeld2 = (partIndex.GetPlate(PartCategory.CoverPlate, 0, 0));
                 if (!twin)

@@ -253,7 +253,7 @@ namespace WelriVo
             var c = p.Contour;
             var p_len = cc > 0
                 ? (param.N - 1) * cc + 2 * edgeV
-                : Tools.GetProfileTDimension(beam) - 25.4;
+                : Tools.GetProfileTDimension(beam) - AiscTables.OneInch;
 
             var s = (p_len - 2 * edgeV) / (param.N - 1);
             var L = param.S2 + param.S3;
@@ -397,7 +397,7 @@ namespace WelriVo
             var c = p.Contour;
             var p_len = cc > 0
                 ? (param.N - 1) * cc + 2 * edgeV
-                : Tools.GetProfileTDimension(beam) - 25.4;
+                : Tools.GetProfileTDimension(beam) - AiscTables.OneInch;
 
             var s = (p_len - 2 * edgeV) / (param.N - 1);
             var L = -param.C1 + param.S3 + edgeH;

@@ -200,7 +200,7 @@ namespace WelriVo
             double chamferTol = Math.Max(0, data.DF_ChamfTol2);
             var castellatedBtm = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0)).Offset(parameters.C3);
 
-            double narrowPiece = Math.Min(parameters.W2, 25.4);
+            double narrowPiece = Math.Min(parameters.W2, AiscTables.OneInch);
             //  ------------------------------------------------------------- \
             Part leftBridgePlate = null;
             if (IsRoofCap)

@@ -283,7 +283,7 @@ namespace WelriVo
             Tsg3d.Point endPt4 = new Tsg3d.Point(-(BMparam.C1 - BMparam.C3), -beam1holdbackLineTop, 0);
 
             double moveOutOfBounds = 0;
-            double gussetWeldSize = Math.Min(BMparam.W2, 25.4);
+            double gussetWeldSize = Math.Min(BMparam.W2, Common.AiscTables.OneInch);
             startPt1.Translate(gussetWeldSize + moveOutOfBounds, 0, 0);
             endPt2.Translate(-gussetWeldSize, 0, 0);
             startPt3.Translate(gussetWeldSize + moveOutOfBounds, 0, 0);

@@ -14,11 +14,11 @@ namespace WelriVo
     {
         private const string Weld2Note = "See Holdback Detail";
         private const string Weld2Note_Continuous = "See Holdback Detail. Weld shall be continuous between sloped segments.";
-        private const double FlangeCopeTolerance = 25.4 / 4;
+        private const double FlangeCopeTolerance = AiscTables.OneInch / 4;
         public bool MainBeamTopCoPlanar { get; set; }
         public bool MainBeamBtmCoPlanar { get; set; }
-        private const double MinSize = 25.4 / 4;
-        private const double MinShearThick = 25.4 / 4 * 1.5;
+        private const double MinSize = AiscTables.OneInch / 4;
+        private const double MinShearThick = AiscTables.OneInch / 4 * 1.5;
         private ConnectionXData data;
         private WorkPlaneTool workPlaneTool;
         private Tekla.Structures.Model.Beam primary;

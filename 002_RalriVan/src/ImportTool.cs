@@ -432,8 +432,8 @@ namespace RalriVan
             connection.LoadAttributesFromFile("standard");
 
             connection.UpVector = new Vector(0, 0, 1000);
-            connection.PositionType = (Tekla.Structures.PositionTypeEnum)0;
-            connection.AutoDirectionType = (Tekla.Structures.AutoDirectionTypeEnum)1;
+            connection.PositionType = Tekla.Structures.PositionTypeEnum.COLLISION_PLANE;
+            connection.AutoDirectionType = Tekla.Structures.AutoDirectionTypeEnum.AUTODIR_BASIC;
             connection.SetPrimaryObject(virtComp.Column);
             ArrayList secondaries = new ArrayList();
             secondaries.AddRange(virtComp.PrimBeams);
