@@ -27,7 +27,7 @@ namespace WelriVo
 
         public override bool Run()
         {
-            // 1. Identify Beams
+            // Identify Beams
             Model model = new Model();
 
             Beam mainBeam = model.SelectModelObject(this.Primary) as Beam;
@@ -40,7 +40,7 @@ namespace WelriVo
 
             this.Code = Data.Joint_Code;
 
-            // 2. Build
+            // Build
             var builder = new ConnectionXBuilder();
             // Pass all secondaries to the builder
             return builder.BuildConnection(Data, mainBeam, secA, secB, secC, secD);

@@ -171,7 +171,6 @@ namespace WelriVo
                     double val1 = flag ? value1 : value;
                     double val2 = flag ? value : value1;
 
-                    //#1 ContourPlate begin
                     ContourPlate stiffenerPlate = partAttributes.InitContourPlate(thickness, Position.DepthEnum.MIDDLE);
                     stiffenerPlate.Contour.AddContourPoint(new ContourPoint(new Point(maxX, y), new Chamfer(val1, val2, Chamfer.ChamferTypeEnum.CHAMFER_LINE)));
                     stiffenerPlate.Contour.AddContourPoint(new ContourPoint(new Point(minX, y), new Chamfer(val2, val1, Chamfer.ChamferTypeEnum.CHAMFER_LINE)));
@@ -179,7 +178,6 @@ namespace WelriVo
                     stiffenerPlate.Contour.AddContourPoint(new ContourPoint(new Point(maxX, exty), new Chamfer()));
                     stiffenerPlate.Insert();
                     plates.Add(stiffenerPlate);
-                    //#1 ContourPlate end
 
                     double z = 0.5 * thickness;
                     Point[] upper = new List<Point>() { new Point(maxX + val2, y, z), new Point(minX - val2, y, z) }.ToArray();

@@ -115,7 +115,6 @@ namespace WelriVo
                 beamTopPlane.Normal.Cross(beamNormal));
 
 
-            //***CX
             BoltArray bolts;
             double e4;
             double e5;
@@ -200,7 +199,7 @@ namespace WelriVo
 
             //Plate Details
             //WP 1
-            #region WORKPLANE 1 - Rebar and BtmFlgGusPlate
+            #region WORKPLANE 1 - Roof cap plate or top plate
             bool isBtmPlate = false;
             workPlaneTool.SetPlane(connsectionCoord);
             double WG1 = parameters.Edge3;
@@ -246,7 +245,7 @@ namespace WelriVo
             }
             #endregion
 
-            #region WORKPLANE 2 - TopCheckFlgPlate/TopCheckFlgg
+            #region WORKPLANE 2 - Bottom plate
             workPlaneTool.SetPlane(connsectionCoord2);
 
             //Get New attributes for the b
@@ -289,7 +288,7 @@ namespace WelriVo
             workPlaneTool.RestorePlane();
             #endregion
 
-            #region WORKPLANE 4 - Make the Flg Gus and TopCheckFlgG Plates
+            #region WORKPLANE 4 - Stiffener plates
             //Shear Plate on Bottom Flange
             double WP = parameters.T4;
             double WP1 = 0.5 * WP;

@@ -21,7 +21,7 @@ namespace WelriVo
         private void CreateR3SingleSidedCXN(Beam column, Beam beam, int beamIndex)
         {
             //
-            // 1. INITIALIZE OBJECTS
+            // INITIALIZE OBJECTS
             //
             var dfData = data.GetParameters(beamIndex);
 
@@ -60,7 +60,7 @@ namespace WelriVo
             var beamBotPlate2 = beamBotPlate;
 
             //
-            // 3. Planes, Intersections, 
+            // Planes, Intersections, 
             //
 
 
@@ -126,7 +126,7 @@ namespace WelriVo
 
 
             //
-            // 4. CreateCoverPlates
+            // CreateCoverPlates
             //
 
 
@@ -186,7 +186,7 @@ namespace WelriVo
 
 
             //
-            // 5. Top Clip Angle
+            // Top Clip Angle
             //
 
             var isTopPlate = false;
@@ -234,7 +234,7 @@ namespace WelriVo
                 workPlaneTool.RestorePlane();
             }
             //
-            // 6. Bottom Clip Angle
+            // Bottom Clip Angle
             // 
 
             workPlaneTool.SetPlane(btmClipSystem);
@@ -249,7 +249,7 @@ namespace WelriVo
             workPlaneTool.RestorePlane();
 
             //
-            // 7. Create Shear Tab Plate
+            // Create Shear Tab Plate
             //
 
             var shearPlateMid = 0.5 * new Vector(btmHolePoint + topHolesPioint);
@@ -268,7 +268,7 @@ namespace WelriVo
             workPlaneTool.RestorePlane();
 
             //
-            // 8. Create Stiffener Plates
+            // Create Stiffener Plates
             //
 
 
