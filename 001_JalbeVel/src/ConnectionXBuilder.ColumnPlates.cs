@@ -97,27 +97,27 @@ namespace WelriVo
             Point point2 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamplane, columnRightSide), front);
             Point point3 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamplane, beamc3Plane), front);
             Point point4 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamplane, beamc3Plane), back);
-            ContourPlate coverPlate = partAttributes.InitContourPlate(param.T8, behind? Position.DepthEnum.BEHIND: Position.DepthEnum.FRONT);
+            ContourPlate bridgePlate = partAttributes.InitContourPlate(param.T8, behind? Position.DepthEnum.BEHIND: Position.DepthEnum.FRONT);
             double chamfer = chamferInput > 0 ? chamferInput : AiscTables.RoundUp(param.W1, 8);
-            coverPlate.Contour.AddContourPoint(new ContourPoint(point1, new Chamfer(chamfer, chamfer, Chamfer.ChamferTypeEnum.CHAMFER_LINE)));
-            coverPlate.Contour.AddContourPoint(new ContourPoint(point2, new Chamfer(chamfer, chamfer, Chamfer.ChamferTypeEnum.CHAMFER_LINE)));
-            coverPlate.Contour.AddContourPoint(new ContourPoint(point3, new Chamfer()));
-            coverPlate.Contour.AddContourPoint(new ContourPoint(point4, new Chamfer()));
-            coverPlate.Insert();
+            bridgePlate.Contour.AddContourPoint(new ContourPoint(point1, new Chamfer(chamfer, chamfer, Chamfer.ChamferTypeEnum.CHAMFER_LINE)));
+            bridgePlate.Contour.AddContourPoint(new ContourPoint(point2, new Chamfer(chamfer, chamfer, Chamfer.ChamferTypeEnum.CHAMFER_LINE)));
+            bridgePlate.Contour.AddContourPoint(new ContourPoint(point3, new Chamfer()));
+            bridgePlate.Contour.AddContourPoint(new ContourPoint(point4, new Chamfer()));
+            bridgePlate.Insert();
 
-            InsertWeld(column, coverPlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
+            InsertWeld(column, bridgePlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
                     BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, param.W6, param.W6, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Y);
 
-            InsertWeld(coverPlate0, coverPlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
+            InsertWeld(coverPlate0, bridgePlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
                     BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, param.W5, param.W5, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z);
             if(!reverseWeldDir)
-                InsertWeld(coverPlate1, coverPlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
+                InsertWeld(coverPlate1, bridgePlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
                     BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, param.W5, param.W5, Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z, "");
             else
-                InsertWeld(coverPlate1, coverPlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
+                InsertWeld(coverPlate1, bridgePlate, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET,
                     BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, param.W5, param.W5, Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z, "");
 
-            return coverPlate;
+            return bridgePlate;
         }
 
 

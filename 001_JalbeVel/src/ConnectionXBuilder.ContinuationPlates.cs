@@ -55,31 +55,31 @@ namespace WelriVo
             BentPlate extendedExtPlate = null;
 
             // we need to keep befor the extBeam is updated
-            Beam continuosPlt = extensionBeam;
+            Beam continuousPlt = extensionBeam;
             bool IsCopyOfContPlt = false;
-            Point poin1 = new Point(0, 0, 0);
-            Point poin2 = new Point(0, 0, 0);
+            Point point1 = new Point(0, 0, 0);
+            Point point2 = new Point(0, 0, 0);
 
-            double top;
-            double left_;
+            double lExt;
+            double wExt;
             if (beam2Exists && (fusePlate.Name == "TOP PLATE"))
             {
-                top = left ? Math.Max(parameters0.LExtLeft, parameters1.LExtLeft) : Math.Max(parameters0.LExtRight, parameters1.LExtRight);
-                left_ = left ? Math.Max(parameters0.WExtLeft, parameters1.WExtLeft) : Math.Max(parameters0.WExtRight, parameters1.WExtRight);
+                lExt = left ? Math.Max(parameters0.LExtLeft, parameters1.LExtLeft) : Math.Max(parameters0.LExtRight, parameters1.LExtRight);
+                wExt = left ? Math.Max(parameters0.WExtLeft, parameters1.WExtLeft) : Math.Max(parameters0.WExtRight, parameters1.WExtRight);
             }
             else if (fusePlate.Name == "TOP PLATE")
             {
-                top = left ? parameters0.LExtLeft : parameters0.LExtRight;
-                left_ = left ? parameters0.WExtLeft : parameters0.WExtRight;
+                lExt = left ? parameters0.LExtLeft : parameters0.LExtRight;
+                wExt = left ? parameters0.WExtLeft : parameters0.WExtRight;
             }
             else
             {
-                top = 0;
-                left_ = 0;
+                lExt = 0;
+                wExt = 0;
             }
 
-            double cond9 = width / 2 + parameters.C1 + (p - 1) * spacing + edge;
-            if ((left_ != 0) && (top != 0) && ((top) < cond9))
+            double edgeAvoidPt = width / 2 + parameters.C1 + (p - 1) * spacing + edge;
+            if ((wExt != 0) && (lExt != 0) && ((lExt) < edgeAvoidPt))
             {
                 IsExtendedExtContPlt = true;
                 extensionBeam = partIndex.GetPlate(category, 0, left ? 0 : 1) as Beam;
@@ -146,7 +146,7 @@ namespace WelriVo
                         height = Math.Max(height, parameters2.C4);
                     }
 
-                    height += left_;
+                    height += wExt;
 
                     var plane = left ? Position.PlaneEnum.LEFT : Position.PlaneEnum.RIGHT;
                     if (beamIndex == 1)
@@ -170,14 +170,14 @@ namespace WelriVo
 
             if (IsExtendedExtContPlt == false)
             {
-                if ((beamIndex == 1) && (continuosPlt != null) && continuosPlt.Select() && !IsSingleSlopedCxn)
+                if ((beamIndex == 1) && (continuousPlt != null) && continuousPlt.Select() && !IsSingleSlopedCxn)
                 {
-                    Line line = new Line(continuosPlt.StartPoint, continuosPlt.EndPoint);
+                    Line line = new Line(continuousPlt.StartPoint, continuousPlt.EndPoint);
 
                     Line line1 = new Line(extensionBeam.StartPoint, extensionBeam.EndPoint);
 
                     LineSegment ls = Intersection.LineToLine(line, line1);
-                    double a1 = Distance.PointToLineSegment(ls.Point1, new LineSegment(continuosPlt.StartPoint, continuosPlt.EndPoint));
+                    double a1 = Distance.PointToLineSegment(ls.Point1, new LineSegment(continuousPlt.StartPoint, continuousPlt.EndPoint));
 
                     Point intersectionPoint = ls.Point1;
                     double a2 = Distance.PointToLineSegment(intersectionPoint, new LineSegment(extensionBeam.StartPoint, extensionBeam.EndPoint));
@@ -185,11 +185,11 @@ namespace WelriVo
 
                     if (IsCopyOfContPlt)
                     {
-                        poin1 = new Point(ls.Point1);
-                        poin2 = new Point(continuosPlt.EndPoint);
-                        continuosPlt.StartPoint = ls.Point1;
+                        point1 = new Point(ls.Point1);
+                        point2 = new Point(continuousPlt.EndPoint);
+                        continuousPlt.StartPoint = ls.Point1;
 
-                        continuosPlt.Modify();
+                        continuousPlt.Modify();
                         extensionBeam.StartPoint = ls.Point1;
                         extensionBeam.Modify();
 
@@ -198,14 +198,14 @@ namespace WelriVo
                         if (IsExtBentPlate)
                         {
                             var thickness = Math.Max(parameters.T5, parameters2.T5);
-                            extendedExtPlate = Operation.CreateBentPlateByParts(retVal as Part, continuosPlt, thickness);
+                            extendedExtPlate = Operation.CreateBentPlateByParts(retVal as Part, continuousPlt, thickness);
                         }
                         else
                         {
                             if (Common.Tools.IsBeamSlopeUpward(beam1, primary, 0) &&
                                 Common.Tools.IsBeamSlopeUpward(beam2, primary, 0))
                             {
-                                InsertWeld(extensionBeam, continuosPlt,
+                                InsertWeld(extensionBeam, continuousPlt,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_PARTIAL_PENETRATION_SINGLE_BEVEL_BUTT_PLUS_FILLET,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, parameters.T5, 0,
                                     Weld.WeldPositionEnum.WELD_POSITION_PLUS_Z, "CJP BACKGOUGE",
@@ -213,7 +213,7 @@ namespace WelriVo
                             }
                             else
                             {
-                                InsertWeld(extensionBeam, continuosPlt,
+                                InsertWeld(extensionBeam, continuousPlt,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_PARTIAL_PENETRATION_SINGLE_BEVEL_BUTT_PLUS_FILLET,
                                     BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, parameters.T5, 0,
                                     Weld.WeldPositionEnum.WELD_POSITION_MINUS_Z, "CJP BACKGOUGE",
@@ -279,20 +279,20 @@ namespace WelriVo
                 InsertPolyWeld(weld, secondaryPlate, retVal, point);
             }
 
-            if (beamIndex == 1 && continuosPlt != null && addNewPlate)
+            if (beamIndex == 1 && continuousPlt != null && addNewPlate)
             {
                 CoordinateSystem coordinateSystem = beam1.GetCoordinateSystem();
                 Vector yAxis = (coordinateSystem.AxisX.X > 0) ? coordinateSystem.AxisX : (-1) * coordinateSystem.AxisX;
 
                 if (IsCopyOfContPlt)
                 {
-                    ps = poin1 - yAxis.GetNormal() * dist;
+                    ps = point1 - yAxis.GetNormal() * dist;
                 }
                 else
                 {
-                    ps = continuosPlt.StartPoint - yAxis.GetNormal() * weldStartHoldback;
+                    ps = continuousPlt.StartPoint - yAxis.GetNormal() * weldStartHoldback;
                 }
-                pe = continuosPlt.EndPoint + yAxis.GetNormal() * beam1weldEndHoldback;
+                pe = continuousPlt.EndPoint + yAxis.GetNormal() * beam1weldEndHoldback;
 
                 point = new[]
                 {
@@ -308,7 +308,7 @@ namespace WelriVo
                 }
                 else
                 {
-                    InsertPolyWeld(weld, secondaryPlate, continuosPlt, point);
+                    InsertPolyWeld(weld, secondaryPlate, continuousPlt, point);
                 }
             }
 

@@ -180,14 +180,14 @@ namespace WelriVo
 			var last = maxPlane2;
 			var last2 = maxPlane1;
 
-			Part topPlate = null, topPlate2 = null;
+			Part coverPlate = null, coverPlate2 = null;
 			if (!this.IsSlopedCxn)
 			{
-				topPlate = CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
-				topPlate2 = CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				coverPlate = CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				coverPlate2 = CreateCoverPlate(column, maxPlane1, maxPlane2, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
 
-                this.partIndex.AddPlate(topPlate, PartCategory.CoverPlate, beamIndex, 1);
-				this.partIndex.AddPlate(topPlate2, PartCategory.CoverPlate, beamIndex, 0);
+                this.partIndex.AddPlate(coverPlate, PartCategory.CoverPlate, beamIndex, 1);
+				this.partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
              
             
                 last2 = this.data.DF_Roof_Cap == 0 ? maxPlane1.Offset(p.C6) : maxPlane1.Offset(-p.T6);
@@ -215,8 +215,8 @@ namespace WelriVo
 				
 				last2 = new GeometricPlane(temppoint1, new Vector(temppoint2 - temppoint1), upVec);
 				
-				topPlate = CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
-				this.partIndex.AddPlate(topPlate, PartCategory.CoverPlate, beamIndex, 1);
+				coverPlate = CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, 1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				this.partIndex.AddPlate(coverPlate, PartCategory.CoverPlate, beamIndex, 1);
 
                 temppoint1 = Intersection.LineToPlane(Intersection.PlaneToPlane(nearPlane1, edgePlane1), colPlaneBtm);
 				temppoint2 = Intersection.LineToPlane(Intersection.PlaneToPlane(nearPlane1End, edgePlane2), colPlaneBtm);
@@ -225,8 +225,8 @@ namespace WelriVo
                 
                 last = new GeometricPlane(temppoint4, new Vector(temppoint3 - temppoint4), downVec);
 
-				topPlate2 = CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
-				this.partIndex.AddPlate(topPlate2, PartCategory.CoverPlate, beamIndex, 0);
+				coverPlate2 = CreateSlopedCoverPlate(column, temppoint1, temppoint2, temppoint3, temppoint4, new Vector(0, 0, -1), p, this.data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), this.data.DF_Roof_Cap);
+				this.partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
 
                 this.workPlaneTool.SetPlane(workPlane1);
             }
@@ -268,7 +268,7 @@ namespace WelriVo
             Model.Part bridgePlate = null;
 			Model.Part bridgePlate2 = null;
 			var tolVal1 = Math.Max(0, this.data.DF_ChamfTol2);
-			var maxFlangeWt1 = Math.Min(p.W2, AiscTables.OneInch);
+			var weldHoldback = Math.Min(p.W2, AiscTables.OneInch);
 
             if (this.IsRoofCap)
 			{
@@ -300,13 +300,13 @@ namespace WelriVo
 			{
 				this.workPlaneTool.RestorePlane();
                 this.workPlaneTool.SetPlane(workPlane1);
-				var flipLocVal1 = -(((P2 - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + maxFlangeWt1);
-				var flipLocVal2 = ((P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1;
+				var flipLocVal1 = -(((P2 - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + weldHoldback);
+				var flipLocVal2 = ((P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback;
                 
                 if (isSingleSlopedCxn1)
 				{
-					flipLocVal1 = maxFlangeWt1;
-					flipLocVal2 = -(((P2 - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + maxFlangeWt1);
+					flipLocVal1 = weldHoldback;
+					flipLocVal2 = -(((P2 - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + weldHoldback);
 				}
 				
                 // Create end continuation flange plates at non primary beam
@@ -315,20 +315,20 @@ namespace WelriVo
                 this.workPlaneTool.RestorePlane();
 				
                 // Create Bridge Plates
-				bridgePlate = CreateBridgePlate(beamIndex, column, true, p, bp, this.data.DF_Chamf, beamPlane1, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), topPlate, topPlate2, false);
-				bridgePlate2 = CreateBridgePlate(beam2Index, column, true, p2, bp2, this.data.DF_Chamf, beamPlane2, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), topPlate, topPlate2, true);
+				bridgePlate = CreateBridgePlate(beamIndex, column, true, p, bp, this.data.DF_Chamf, beamPlane1, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), coverPlate, coverPlate2, false);
+				bridgePlate2 = CreateBridgePlate(beam2Index, column, true, p2, bp2, this.data.DF_Chamf, beamPlane2, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), coverPlate, coverPlate2, true);
                 this.workPlaneTool.SetPlane(workPlane3);
 
                 minimalFlangeBoltTemplate = p2.F3 < 0.01 ? boltTemplate2 : tbtL;
 
-				var flippable3 = this.CreateExtContinuationPlates(beam2Index, topFusePlateR2, true, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + maxFlangeWt1, this.DiffTopMPB, null, null);
-                var flippable4 = this.CreateExtContinuationPlates(beam2Index, topFusePlateL2, false, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + maxFlangeWt1, this.DiffTopMPB, null, null);
+				var flippable3 = this.CreateExtContinuationPlates(beam2Index, topFusePlateR2, true, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + weldHoldback, this.DiffTopMPB, null, null);
+                var flippable4 = this.CreateExtContinuationPlates(beam2Index, topFusePlateL2, false, true, columnDepth, columnWidth, dist2x, dist2ycOversized, tecp2, minimalFlangeBoltTemplate, flipLocVal1, flipLocVal2, true, isSingleSlopedCxn1, dist1End, (P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3 + weldHoldback, this.DiffTopMPB, null, null);
                 this.workPlaneTool.RestorePlane();
             }
 
             // Create bridge plates on the other beam
-            var bridgePlate21 = CreateBridgePlate(beamIndex, column, false, p, bp, this.data.DF_Chamf, beamPlane3, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), topPlate, topPlate2, false);
-			var bridgePlate22 = CreateBridgePlate(beam2Index, column, false, p2, bp2, this.data.DF_Chamf, beamPlane4, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), topPlate, topPlate2, true);
+            var bridgePlate21 = CreateBridgePlate(beamIndex, column, false, p, bp, this.data.DF_Chamf, beamPlane3, colPlaneXMax, edgePlane1, topPlane2.Offset(-tolVal1), topPlane1.Offset(-tolVal1), coverPlate, coverPlate2, false);
+			var bridgePlate22 = CreateBridgePlate(beam2Index, column, false, p2, bp2, this.data.DF_Chamf, beamPlane4, colPlaneXMin, edgePlane2, topPlane1.Offset(-tolVal1), topPlane2.Offset(-tolVal1), coverPlate, coverPlate2, true);
 
             // Beam centric bottom left fuse plate
             this.workPlaneTool.SetPlane(workPlane2);
@@ -357,24 +357,24 @@ namespace WelriVo
 			var bf2p = this.data.GetPartAttributes(beamIndex, PartCategory.BtmExtContPlate);
 
             // Create furthest bottom left end continuation plate
-			var ecp1 = this.CreateExtContinuationPlates(beamIndex, bottomFusePlateL, true, false, columnDepth, columnWidth, dist1x, dist1ycOversized, bf2p, boltTemplateOversized, maxFlangeWt1, -(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1), false, true, dist2, 0.0, false, null, null);
-            ecp1.EndPoint.Translate(-(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1), 0.0, 0.0);
+			var ecp1 = this.CreateExtContinuationPlates(beamIndex, bottomFusePlateL, true, false, columnDepth, columnWidth, dist1x, dist1ycOversized, bf2p, boltTemplateOversized, weldHoldback, -(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback), false, true, dist2, 0.0, false, null, null);
+            ecp1.EndPoint.Translate(-(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback), 0.0, 0.0);
 			
 			// Create closest bottom left end continuation plate
-            var ecp2 = this.CreateExtContinuationPlates(beamIndex, bottomFusePlateL, false, false, columnDepth, columnWidth, dist1x, dist1ycOversized, bf2p, boltTemplateOversized, maxFlangeWt1, -(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1), false, true, dist2, 0.0, false, null, null);
-            ecp2.EndPoint.Translate(-(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1), 0.0, 0.0);
+            var ecp2 = this.CreateExtContinuationPlates(beamIndex, bottomFusePlateL, false, false, columnDepth, columnWidth, dist1x, dist1ycOversized, bf2p, boltTemplateOversized, weldHoldback, -(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback), false, true, dist2, 0.0, false, null, null);
+            ecp2.EndPoint.Translate(-(((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback), 0.0, 0.0);
 			this.workPlaneTool.RestorePlane();
 
             // Create attributes for other end's bottom fuse plate
 			this.workPlaneTool.SetPlane(workPlane4);
 			var bf2p2 = this.data.GetPartAttributes(beam2Index, PartCategory.BtmExtContPlate);
-			var flipLocVal21 = -(((p2.P - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + maxFlangeWt1);
-			var flipLocVal22 = ((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1;
+			var flipLocVal21 = -(((p2.P - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + weldHoldback);
+			var flipLocVal22 = ((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback;
 			
             if (isSingleSlopedCxn2)
 			{
-				flipLocVal21 = maxFlangeWt1;
-				flipLocVal22 = -(((p2.P - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + maxFlangeWt1);
+				flipLocVal21 = weldHoldback;
+				flipLocVal22 = -(((p2.P - 1) * dist2ycOversized + dist2x + p2.C1 - p2.C3) + weldHoldback);
 			}
 
             var ebt = boltTemplate2.Clone();
@@ -383,10 +383,10 @@ namespace WelriVo
 			minimalFlangeBoltTemplate.BoltType = this.CombinePlates ? BoltGroup.BoltTypeEnum.BOLT_TYPE_WORKSHOP : BoltGroup.BoltTypeEnum.BOLT_TYPE_SITE;
 
             // Create furthest bottom right end continuation plate
-			var ecp3 = this.CreateExtContinuationPlates(beam2Index, bottomFusePlateR, true, false, columnDepth, columnWidth, dist2x, dist2ycOversized, bf2p2, minimalFlangeBoltTemplate, flipLocVal21, flipLocVal22, true, isSingleSlopedCxn2, dist2End, ((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1, false, null, null);
+			var ecp3 = this.CreateExtContinuationPlates(beam2Index, bottomFusePlateR, true, false, columnDepth, columnWidth, dist2x, dist2ycOversized, bf2p2, minimalFlangeBoltTemplate, flipLocVal21, flipLocVal22, true, isSingleSlopedCxn2, dist2End, ((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback, false, null, null);
 			
             // Create closest bottom right end continuation plate
-            var ecp4 = this.CreateExtContinuationPlates(beam2Index, bottomFusePlateR, false, false, columnDepth, columnWidth, dist2x, dist2ycOversized, bf2p2, minimalFlangeBoltTemplate, flipLocVal21, flipLocVal22, true, isSingleSlopedCxn2, dist2End, ((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + maxFlangeWt1, false, null, null);
+            var ecp4 = this.CreateExtContinuationPlates(beam2Index, bottomFusePlateR, false, false, columnDepth, columnWidth, dist2x, dist2ycOversized, bf2p2, minimalFlangeBoltTemplate, flipLocVal21, flipLocVal22, true, isSingleSlopedCxn2, dist2End, ((p.P - 1) * dist1ycOversized + dist1x + p.C1 - p.C3) + weldHoldback, false, null, null);
             
             this.workPlaneTool.RestorePlane();
 			var pos1 = 0.5 * new Vector(origin2 + origin1);

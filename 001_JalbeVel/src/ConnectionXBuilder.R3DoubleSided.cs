@@ -204,14 +204,14 @@ namespace WelriVo
             GeometricPlane stiffColPlane = beamBotFlangeL1;
             GeometricPlane stiffColPlane2 = beamTopFlangeL1;
 
-            Part R3TPRight1 = null;
-            Part R3TPRight2 = null;
+            Part coverPlate1 = null;
+            Part coverPlate2 = null;
             if (!IsSlopedCxn)
             {
-                R3TPRight1 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, 1), b1p, b2p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                R3TPRight2 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, -1), b1p, b2p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(R3TPRight2, PartCategory.CoverPlate, beamIndex, 0);
-                partIndex.AddPlate(R3TPRight1, PartCategory.CoverPlate, beamIndex, 1);
+                coverPlate1 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, 1), b1p, b2p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                coverPlate2 = Create_R3_CoverPlate(column, beamTopFlangeL1, beamBotFlangeL1, new Vector(0, 0, -1), b1p, b2p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 1);
 
                 stiffColPlane2 = (data.DF_Roof_Cap == 0) ? beamTopFlangeRCustom : beamTopFlangeL1.Offset(-1 * b1p.T7);
                 stiffColPlane = beamBotFlangeRCustom;
@@ -240,16 +240,16 @@ namespace WelriVo
                 botBeamSetback1 = Distance.PointToPoint(Intersection.LineToPlane(Intersection.PlaneToPlane(beam2BotFlangePlane, beamFrontPlaneBot), colTopFlangePlane), Intersection.LineToPlane(Intersection.PlaneToPlane(beam2BotFlangePlane, beamBackPlaneBot), colTopFlangePlane));
 
                 stiffColPlane2 = new GeometricPlane(p1, new Vector(p2 - p1), topVect);
-                R3TPRight1 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, topVect, b1p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(R3TPRight1, PartCategory.CoverPlate, beamIndex, 1);
+                coverPlate1 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, topVect, b1p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 1);
 
                 p1 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopFlangeRCustom, beamFrontPlaneBot), colBotFlangePlane);
                 p2 = Intersection.LineToPlane(Intersection.PlaneToPlane(beam2TopFlangeLCustom, beamBackPlaneBot), colBotFlangePlane);
                 p3 = Intersection.LineToPlane(Intersection.PlaneToPlane(beam2BotFlangeLCustom, beamBackPlaneBot), colBotFlangePlane);
                 p4 = Intersection.LineToPlane(Intersection.PlaneToPlane(beamBotFlangeRCustom, beamFrontPlaneBot), colBotFlangePlane);
                 stiffColPlane = new GeometricPlane(p4, new Vector(p3 - p4), botVect);
-                R3TPRight2 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, botVect, b1p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(R3TPRight2, PartCategory.CoverPlate, beamIndex, 0);
+                coverPlate2 = CreateSlopedCoverPlate(column, p1, p2, p3, p4, botVect, b1p, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
 
             }
 
@@ -308,7 +308,7 @@ namespace WelriVo
             IsTop = false;
             topPlateWidth = b1p.Edge2;
 
-            Part R3BP = CreateTopBotPlate(beam, beamIndex, IsTop, b1p, b2p, columnHeight, columnFlangeWidth, topPlateWidth, govBoltEdgeDistance_Oversize, botTopPlateAttributes, boltTemplate_TBOversize, topBeamSetback1, 0, 0, DiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
+            Part btmPlate = CreateTopBotPlate(beam, beamIndex, IsTop, b1p, b2p, columnHeight, columnFlangeWidth, topPlateWidth, govBoltEdgeDistance_Oversize, botTopPlateAttributes, boltTemplate_TBOversize, topBeamSetback1, 0, 0, DiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
                  beamBotFlangePlane, beam2BotFlangePlane, ptBLB, ptBRB, beam1, primary,
                  beam1End, csBeam1, beamSlopeIsUp);
 
@@ -320,7 +320,7 @@ namespace WelriVo
             IsTop = false;
             topPlateWidth = b2p.Edge2;
 
-            Part R3TopPlate2 = CreateTopBotPlate(beam2, beam2Index, IsTop, b2p, b1p, columnHeight, columnFlangeWidth, topPlateWidth, beam2GovBoltEdgeDistance_Oversize, btmBotPlateAttributes, boltTemplate2_TBOversize, botBeamSetback1, 0, 0, DiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
+            Part btmPlate2 = CreateTopBotPlate(beam2, beam2Index, IsTop, b2p, b1p, columnHeight, columnFlangeWidth, topPlateWidth, beam2GovBoltEdgeDistance_Oversize, btmBotPlateAttributes, boltTemplate2_TBOversize, botBeamSetback1, 0, 0, DiffTopMPB, IsCloseJoinBeam2IsHigher, csColumn,
                  beamBotFlangePlane, beam2BotFlangePlane, ptBLB, ptBRB, this.beam2, primary,
                   beam2End, csBeam2, beam2SlopeIsUp);
 

@@ -170,14 +170,14 @@ namespace WelriVo
 
             GeometricPlane page_r = pagef2;
             GeometricPlane page_l = pagef;
-            Part platetop1 = null;
-            Part platetop2 = null;
+            Part coverPlate1 = null;
+            Part coverPlate2 = null;
             if (!IsSlopedCxn)
             {
-                platetop1 = Create_R3_CoverPlate(column, pagef, pagef2, new Vector(0, 0, 1), lp, rp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                platetop2 = Create_R3_CoverPlate(column, pagef, pagef2, new Vector(0, 0, -1), lp, rp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(platetop2, PartCategory.CoverPlate, beamIndex, 0);
-                partIndex.AddPlate(platetop1, PartCategory.CoverPlate, beamIndex, 1);
+                coverPlate1 = Create_R3_CoverPlate(column, pagef, pagef2, new Vector(0, 0, 1), lp, rp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                coverPlate2 = Create_R3_CoverPlate(column, pagef, pagef2, new Vector(0, 0, -1), lp, rp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 1);
                 page_l = pagef;
                 page_r = pagef2;
                 column_depth = Distance.PointToPoint(Intersection.LineToPlane(new Line(bcslb.Origin, bvecl1), s1pl2), Intersection.LineToPlane(new Line(bcslb.Origin, bvecl1), s1pl1));
@@ -205,8 +205,8 @@ namespace WelriVo
 
                 page_l = new Tekla.Structures.Geometry3d.GeometricPlane(sc1, new Vector(sc2 - sc1), vecz);
                 //Create cover plates
-                platetop1 = CreateSlopedCoverPlate(column, sc1, sc2, sc3, sc4, vecz, lp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(platetop1, PartCategory.CoverPlate, beamIndex, 1);
+                coverPlate1 = CreateSlopedCoverPlate(column, sc1, sc2, sc3, sc4, vecz, lp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 1);
 
                 //Get H and Page for bottom 
                 sc1 = Intersection.LineToPlane(Intersection.PlaneToPlane(page_next_l, s1pl1), page_plate_2);
@@ -215,9 +215,9 @@ namespace WelriVo
                 sc4 = Intersection.LineToPlane(Intersection.PlaneToPlane(page_next_r, s1pl1), page_plate_2);
                 page_r = new Tekla.Structures.Geometry3d.GeometricPlane(sc4, new Vector(sc3 - sc4), vecz2);
 
-                platetop2 = CreateSlopedCoverPlate(column, sc1, sc2, sc3, sc4, vecz2, lp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                coverPlate2 = CreateSlopedCoverPlate(column, sc1, sc2, sc3, sc4, vecz2, lp, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
 
-                partIndex.AddPlate(platetop2, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
             }
 
             bool oversample2 = false;

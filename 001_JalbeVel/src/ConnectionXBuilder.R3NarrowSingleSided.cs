@@ -106,11 +106,11 @@ namespace WelriVo
             Point frontColBtmBeamTop = Intersection.LineToPlane(new Line(frontColBeamTop, beamNormal), localSpBtmPlane2);
             Point frontColBtmBeamBtm = Intersection.LineToPlane(new Line(frontColBeamBtm, beamNormal), localSpBtmPlane2);
 
-            CoordinateSystem connsectionCoord = new CoordinateSystem(
+            CoordinateSystem connectionCoord = new CoordinateSystem(
                 Intersection.LineToPlane(new Line(frontColBeamOffsetTop, beamNormal), localSpBtmPlane2), beamNormal,
                 beamTopPlane.Normal.Cross(beamNormal));
 
-            CoordinateSystem connsectionCoord2 = new CoordinateSystem(
+            CoordinateSystem connectionCoord2 = new CoordinateSystem(
                 Intersection.LineToPlane(new Line(frontColBeamOffsetBtm, beamNormal), localSpBtmPlane2), beamNormal,
                 beamTopPlane.Normal.Cross(beamNormal));
 
@@ -200,20 +200,20 @@ namespace WelriVo
             //Plate Details
             //WP 1
             #region WORKPLANE 1 - Roof cap plate or top plate
-            bool isBtmPlate = false;
-            workPlaneTool.SetPlane(connsectionCoord);
+            bool isTopPlate = false;
+            workPlaneTool.SetPlane(connectionCoord);
             double WG1 = parameters.Edge3;
             double S3 = e4;
 
             //Create Flange Plate Details
             ConnectionXData.PartAttributes flangeTopParams = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
 
-            double C2 = Math.Min(parameters.W2, AiscTables.OneInch);
+            double weldHoldback = Math.Min(parameters.W2, AiscTables.OneInch);
             double chamfTol2 = Math.Max(0, data.DF_ChamfTol2);
 
 
-            double W_FlgGusPlate = C2;
-            double YHGG = -(((parameters.M - 1) * e5_1) + S3 + parameters.C1 - parameters.C3 + C2);
+            double W_FlgGusPlate = weldHoldback;
+            double YHGG = -(((parameters.M - 1) * e5_1) + S3 + parameters.C1 - parameters.C3 + weldHoldback);
 
 
             if (IsRoofCap)
@@ -233,10 +233,10 @@ namespace WelriVo
             }
             else
             {
-                isBtmPlate = true;
+                isTopPlate = true;
                 S3 = parameters.Edge2;
-                Part topTopCheckFltgg = CreateR3NarrowTopBotPlate(beam, beamIndex,
-                        isBtmPlate, parameters, parameters,
+                Part topPlate = CreateR3NarrowTopBotPlate(beam, beamIndex,
+                        isTopPlate, parameters, parameters,
                         colThickness - 2 * parameters.W1, H1orig,
                         S3, e5_1, flangeTopParams, bolts2, H2,
                         parameters.WExtLeft, parameters.LExtLeft, DiffTopMPB, column,beamNormal);
@@ -246,15 +246,15 @@ namespace WelriVo
             #endregion
 
             #region WORKPLANE 2 - Bottom plate
-            workPlaneTool.SetPlane(connsectionCoord2);
+            workPlaneTool.SetPlane(connectionCoord2);
 
             //Get New attributes for the b
             ConnectionXData.PartAttributes btmFlangeTopParams = data.GetPartAttributes(beamIndex, PartCategory.BtmPlate);
 
-            isBtmPlate = false;
+            isTopPlate = false;
             S3 = parameters.Edge2;
-            Part topFltgg = CreateR3NarrowTopBotPlate(beam, beamIndex,
-                    isBtmPlate, parameters, parameters,
+            Part btmPlate = CreateR3NarrowTopBotPlate(beam, beamIndex,
+                    isTopPlate, parameters, parameters,
                     colThickness - 2 * parameters.W1, H1orig,
                     S3, e5_1, btmFlangeTopParams, bolts2, H3,
                     0, 0, DiffTopMPB, column,beamNormal);
@@ -302,12 +302,12 @@ namespace WelriVo
             {
                 if (!this.IsRoofCap)
                 {
-                    IList<Part> topChecks = CreateStiffenerPlates(column, beamTopPlane.Offset(WP1), parameters, topShearPlateParams, e_K, e_K1, e_TOL1, colThickness, WP);
-                    partIndex.AddPlates(topChecks, PartCategory.R3TopShearPlate, beamIndex);
+                    IList<Part> topShearPlates = CreateStiffenerPlates(column, beamTopPlane.Offset(WP1), parameters, topShearPlateParams, e_K, e_K1, e_TOL1, colThickness, WP);
+                    partIndex.AddPlates(topShearPlates, PartCategory.R3TopShearPlate, beamIndex);
                 }
 
-                IList<Part> btmChecks = CreateStiffenerPlates(column, beamBottomPlane.Offset(WP1), parameters, topShearPlateParams, e_K, e_K1, e_TOL1, colThickness, WP);
-                partIndex.AddPlates(btmChecks, PartCategory.R3BtmShearPlate, beamIndex);
+                IList<Part> btmShearPlates = CreateStiffenerPlates(column, beamBottomPlane.Offset(WP1), parameters, topShearPlateParams, e_K, e_K1, e_TOL1, colThickness, WP);
+                partIndex.AddPlates(btmShearPlates, PartCategory.R3BtmShearPlate, beamIndex);
             }
             #endregion
         }

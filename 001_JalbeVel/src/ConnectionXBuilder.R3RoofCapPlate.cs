@@ -125,7 +125,7 @@ namespace WelriVo
 
             var beamLeftExtremaPlane = Common.Tools.GetLocalExtremaPlane(primary, new Vector(-1, 0, 0));
             var beamRightExtremaPlane = Common.Tools.GetLocalExtremaPlane(primary, new Vector(1, 0, 0));
-            var upto25mm = Math.Min(param.W2, AiscTables.OneInch);
+            var weldHoldback = Math.Min(param.W2, AiscTables.OneInch);
             var covP1 = partIndex.GetPlate(PartCategory.CoverPlate, 0, 1);
             var covP2 = partIndex.GetPlate(PartCategory.CoverPlate, 0, 0);
 
@@ -134,10 +134,10 @@ namespace WelriVo
             Point[] p1 = {
                 Intersection.LineToPlane(
                     new Line(new Point(right, top, 0), new Point(bottomEdgeOfCapPlate, top, 0)),
-                    beamRightExtremaPlane.Offset(param.C3 - upto25mm)),
+                    beamRightExtremaPlane.Offset(param.C3 - weldHoldback)),
                 Intersection.LineToPlane(
                     new Line(new Point(right, top, 0), new Point(bottomEdgeOfCapPlate, top, 0)),
-                    beamLeftExtremaPlane.Offset(param.C3 - upto25mm))
+                    beamLeftExtremaPlane.Offset(param.C3 - weldHoldback))
             };
             Tekla.Structures.Model.Weld w1 = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 0, param.W2, Weld2Note);
             InsertPolyWeld(w1, plate, covP1, p1);
@@ -145,10 +145,10 @@ namespace WelriVo
             Point[] p2 = {
                 Intersection.LineToPlane(
                     new Line(new Point(right, bottom, 0), new Point(bottomEdgeOfCapPlate, bottom, 0)),
-                    beamLeftExtremaPlane.Offset(param.C3 - upto25mm)),
+                    beamLeftExtremaPlane.Offset(param.C3 - weldHoldback)),
                 Intersection.LineToPlane(
                     new Line(new Point(right, bottom, 0), new Point(bottomEdgeOfCapPlate, bottom, 0)),
-                    beamRightExtremaPlane.Offset(param.C3 - upto25mm))
+                    beamRightExtremaPlane.Offset(param.C3 - weldHoldback))
             };
             Tekla.Structures.Model.Weld w2 = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 0, param.W2, Weld2Note);
             InsertPolyWeld(w2, plate, covP2, p2);

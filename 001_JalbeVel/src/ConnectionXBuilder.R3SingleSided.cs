@@ -107,7 +107,7 @@ namespace WelriVo
             var beamDepth = beamF2F_box.MaxPoint.Y - beamF2F_box.MinPoint.Y;
 
 
-            var topHolesPioint = Intersection.LineToPlane(new Line(columnStartEdge, n1), colChipPlaneC1);
+            var topHolesPoint = Intersection.LineToPlane(new Line(columnStartEdge, n1), colChipPlaneC1);
 
 
             var btmHolePoint = Intersection.LineToPlane(new Line(columnEndEdge, n1), colChipPlaneC1);
@@ -130,8 +130,8 @@ namespace WelriVo
             //
 
 
-            Part topPlate = null;
-            Part btmPlate = null;
+            Part coverPlate1 = null;
+            Part coverPlate2 = null;
 
             var topIn = Intersection.LineToPlane(new Line(beamCoord.Origin, n1), columnC3minus);
             var endIn = Intersection.LineToPlane(new Line(beamCoord.Origin, n1), colStiffFaceC3);
@@ -139,13 +139,13 @@ namespace WelriVo
             // Create cover plates
             if (!IsSlopedCxn)
             {
-                topPlate = Create_R3_CoverPlate(column, beamTopPlate, beamBotPlate, new Vector(0, 0, -1), dfData, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                btmPlate = Create_R3_CoverPlate(column, beamTopPlate, beamBotPlate, new Vector(0, 0, 1), dfData, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                coverPlate1 = Create_R3_CoverPlate(column, beamTopPlate, beamBotPlate, new Vector(0, 0, -1), dfData, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                coverPlate2 = Create_R3_CoverPlate(column, beamTopPlate, beamBotPlate, new Vector(0, 0, 1), dfData, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
 
 
-                partIndex.AddPlate(topPlate, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 0);
 
-                partIndex.AddPlate(btmPlate, PartCategory.CoverPlate, beamIndex, 1);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 1);
 
                 colLength = Distance.PointToPoint(topIn, endIn);
                 btmLength = colLength;
@@ -166,8 +166,8 @@ namespace WelriVo
                 topLength = Distance.PointToPoint(Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopPlate2, colStiffFaceC3), colTopPlateC2), Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopPlate2, columnC3minus), colTopPlateC2));
                 btmLength = Distance.PointToPoint(Intersection.LineToPlane(Intersection.PlaneToPlane(beamBotPlate2, colStiffFaceC3), colTopPlateC2), Intersection.LineToPlane(Intersection.PlaneToPlane(beamBotPlate2, columnC3minus), colTopPlateC2));
 
-                topPlate = CreateSlopedCoverPlate(column, coverStart, coverEnd, extPlateEnd, extPlateStart, csSlope, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(topPlate, PartCategory.CoverPlate, beamIndex, 1);
+                coverPlate1 = CreateSlopedCoverPlate(column, coverStart, coverEnd, extPlateEnd, extPlateStart, csSlope, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 1);
 
 
 
@@ -179,8 +179,8 @@ namespace WelriVo
                 extPlateEnd = Intersection.LineToPlane(Intersection.PlaneToPlane(columnEndBack, columnC3minus), colSlopePlane);
                 extPlateStart = Intersection.LineToPlane(Intersection.PlaneToPlane(columnEndBack, colStiffFaceC3), colSlopePlane);
 
-                btmPlate = CreateSlopedCoverPlate(column, coverStart, coverEnd, extPlateEnd, extPlateStart, csSlope, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(btmPlate, PartCategory.CoverPlate, beamIndex, 0);
+                coverPlate2 = CreateSlopedCoverPlate(column, coverStart, coverEnd, extPlateEnd, extPlateStart, csSlope, dfData, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 0);
 
             }
 
@@ -196,10 +196,10 @@ namespace WelriVo
             var clipTol = stdEdge;
             var clipAttributes = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
 
-            var chipLength = Math.Min(dfData.W2, AiscTables.OneInch);
+            var weldHoldback = Math.Min(dfData.W2, AiscTables.OneInch);
             var chipHeight = Math.Max(0.0, data.DF_ChamfTol2);
-            var chipK = chipLength;
-            var chipH = -((dfData.M - 1) * overSpacing + clipTol + dfData.C1 - dfData.C3 + chipLength);
+            var chipK = weldHoldback;
+            var chipH = -((dfData.M - 1) * overSpacing + clipTol + dfData.C1 - dfData.C3 + weldHoldback);
 
             if (IsRoofCap)
             {
@@ -252,7 +252,7 @@ namespace WelriVo
             // Create Shear Tab Plate
             //
 
-            var shearPlateMid = 0.5 * new Vector(btmHolePoint + topHolesPioint);
+            var shearPlateMid = 0.5 * new Vector(btmHolePoint + topHolesPoint);
 
             workPlaneTool.SetPlane(new CoordinateSystem(
                 shearPlateMid, n1, new Vector(0, 1000, 0)));
@@ -261,10 +261,10 @@ namespace WelriVo
             var shearTabAttributes = data.GetPartAttributes(beamIndex, PartCategory.ShearTab);
 
             // Create ShearTab
-            Part mainShearTable = Create_R3_MainShearTab(beam, beamEndPlaneC3, beamDepth, shearTabOnFrontSide, dfData.Edge4, stdEdge, dfData.ShearTabSpacing, dfData, shearTabAttributes, stdBolts, IsRoofCap);
+            Part mainShearTab = Create_R3_MainShearTab(beam, beamEndPlaneC3, beamDepth, shearTabOnFrontSide, dfData.Edge4, stdEdge, dfData.ShearTabSpacing, dfData, shearTabAttributes, stdBolts, IsRoofCap);
 
             
-            partIndex.AddPlate(mainShearTable, PartCategory.ShearTab, beamIndex, 0);
+            partIndex.AddPlate(mainShearTab, PartCategory.ShearTab, beamIndex, 0);
             workPlaneTool.RestorePlane();
 
             //

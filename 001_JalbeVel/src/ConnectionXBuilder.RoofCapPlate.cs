@@ -17,8 +17,8 @@ namespace WelriVo
         // ReSharper restore InconsistentNaming
         {
             bool twin = beam1 != null && beam2 != null;
-            var bottomFusePlate = partIndex.GetPlate(PartCategory.TopFusePlate, beamIndex);
-            var topFusePlate = partIndex.GetPlate(PartCategory.TopFusePlate, beamIndex, 1);
+            var topFusePlate1 = partIndex.GetPlate(PartCategory.TopFusePlate, beamIndex);
+            var topFusePlate2 = partIndex.GetPlate(PartCategory.TopFusePlate, beamIndex, 1);
             CoordinateSystem Primary_coordinateSystem = column.GetCoordinateSystem();
             Vector normal = centerPlane.Normal.Cross(new Vector(1, 0, 0)).GetNormal();
             Vector norm1 = normal.Cross(centerPlane.Normal).GetNormal();
@@ -202,30 +202,30 @@ namespace WelriVo
                 #region Welds to cover plates
                 var PlaneVerticalExtrema1 = Tools.GetLocalExtremaPlane(primary, new Vector(-1, 0, 0));
                 var PlaneVerticalExtrema2 = Tools.GetLocalExtremaPlane(primary, new Vector(1, 0, 0));
-                var DF_A1S_Size = Math.Min(param.W2, AiscTables.OneInch);
-                var topFuseWeld = (partIndex.GetPlate(PartCategory.CoverPlate, 0, 1));
-                var topFuseWeld2 = (partIndex.GetPlate(PartCategory.CoverPlate, 0, 0));
+                var weldHoldback = Math.Min(param.W2, AiscTables.OneInch);
+                var coverPlate = partIndex.GetPlate(PartCategory.CoverPlate, 0, 1);
+                var coverPlate2 = partIndex.GetPlate(PartCategory.CoverPlate, 0, 0);
                 if (!twin)
                 {
-                    topFuseWeld = (partIndex.GetPlate(PartCategory.CoverPlate, 0, 0));
-                    topFuseWeld2 = (partIndex.GetPlate(PartCategory.CoverPlate, 0, 1));
+                    coverPlate = partIndex.GetPlate(PartCategory.CoverPlate, 0, 0);
+                    coverPlate2 = partIndex.GetPlate(PartCategory.CoverPlate, 0, 1);
                 }
                 var verPoints1 = new[]
                 {
-                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - DF_A1S_Size)),
-                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - DF_A1S_Size))
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - weldHoldback)),
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset5,-param.T6) ,new T3D.Point(x4, offset5,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - weldHoldback))
                 };
                 var WpTop = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 0, param.W2, Weld2Note);
-                InsertPolyWeld(WpTop, plate, topFuseWeld, verPoints1);
+                InsertPolyWeld(WpTop, plate, coverPlate, verPoints1);
 
                 var verPoints2 = new[]
                 {
-                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - DF_A1S_Size)),
-                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - DF_A1S_Size)),
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema1.Offset(param.C3 - weldHoldback)),
+                    Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, offset7,-param.T6) ,new T3D.Point(x4, offset7,-param.T6)),PlaneVerticalExtrema2.Offset(param.C3 - weldHoldback)),
 
                 };
                 var WpBottom = InitializeSimpleWeld(BaseWeld.WeldTypeEnum.WELD_TYPE_NONE, BaseWeld.WeldTypeEnum.WELD_TYPE_FILLET, 0, param.W2, Weld2Note);
-                InsertPolyWeld(WpBottom, plate, topFuseWeld2, verPoints2);
+                InsertPolyWeld(WpBottom, plate, coverPlate2, verPoints2);
 
                 #endregion
             }
@@ -250,14 +250,14 @@ namespace WelriVo
             overSizeBolt.Hole1 = behind;
             overSizeBolt.Hole2 = !behind;
             overSizeBolt.Position.Rotation = Position.RotationEnum.FRONT;
-            InsertBolt(oversizeBoltGroup, bottomFusePlate, plateNew, point1, point2, edge, spacing1, 0.0, null);
+            InsertBolt(oversizeBoltGroup, topFusePlate1, plateNew, point1, point2, edge, spacing1, 0.0, null);
             var y1 = -(0.5 * width + param.T1 + param.C5);
             var point3 = new Point(num1, y1, z);
             var point4 = new Point(x5, y1, z);
             overSizeBolt.Hole1 = behind;
             overSizeBolt.Hole2 = !behind;
             overSizeBolt.Position.Rotation = Position.RotationEnum.FRONT;
-            InsertBolt(oversizeBoltGroup, topFusePlate, plateNew, point3, point4, edge, spacing1, 0.0, null);
+            InsertBolt(oversizeBoltGroup, topFusePlate2, plateNew, point3, point4, edge, spacing1, 0.0, null);
             return plateNew;
         }
         #endregion

@@ -33,7 +33,7 @@ namespace WelriVo
 
             var par = data.GetSecParameters(beamIndex, w_bm);
             var att = data.GetPartAttributes(beamIndex, PartCategory.ShearTab);
-            var booltemplate = data.GetBoltTemplate(
+            var boltTemplate = data.GetBoltTemplate(
                         beamIndex,
                         out var bolt_x_offset,
                         out var s,
@@ -168,8 +168,8 @@ namespace WelriVo
             var P_s = new Point(0, -0.5 * L_p, 0);
             var P_e = new Point(0, 0.5 * L_p, 0);
             var spc = new Spacing(par.G - 1, s);
-            booltemplate.Position.Rotation = Position.RotationEnum.FRONT;
-            InsertBolt(booltemplate, p, beam, P_s, P_e, 0, spc, 0);
+            boltTemplate.Position.Rotation = Position.RotationEnum.FRONT;
+            InsertBolt(boltTemplate, p, beam, P_s, P_e, 0, spc, 0);
 
             Tools.CreateFitting(
                 beam,

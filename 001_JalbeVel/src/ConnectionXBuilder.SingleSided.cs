@@ -124,18 +124,18 @@ namespace WelriVo
                 data.GetBoltTemplate(beamIndex, out double mpbTop, out double mpbBtm, CombinePlates,
                 Common.AiscTables.HoleType.ShortSlot);
             
-            Part topShearTab1 = null, topShearTab2 = null;
+            Part coverPlate1 = null, coverPlate2 = null;
             Point topMPBOffsetOrigin = Intersection.LineToPlane(new Line(coordSystem.Origin, dirX), beamByBtmPlateOS);            
             Point botMPBOffsetOrigin = Intersection.LineToPlane(new Line(coordSystem.Origin, dirX), beamByTopPlateIP);
             
             if (!IsSlopedCxn)
             {
-                topShearTab1 = CreateCoverPlate(column, cpTopPlane, cpBtmPlane, new Vector(0, 0, 1),
+                coverPlate1 = CreateCoverPlate(column, cpTopPlane, cpBtmPlane, new Vector(0, 0, 1),
                     parameters, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                topShearTab2 = CreateCoverPlate(column, cpTopPlane, cpBtmPlane, new Vector(0, 0, -1),
+                coverPlate2 = CreateCoverPlate(column, cpTopPlane, cpBtmPlane, new Vector(0, 0, -1),
                     parameters, data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(topShearTab1, PartCategory.CoverPlate, beamIndex, 0);
-                partIndex.AddPlate(topShearTab2, PartCategory.CoverPlate, beamIndex, 1);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 1);
 
                 btmCamDepth = camDepth = Distance.PointToPoint(topMPBOffsetOrigin, botMPBOffsetOrigin);
                 topCamDepth = camDepth;
@@ -160,10 +160,10 @@ namespace WelriVo
                     Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopSide, beamByTopPlateIP), topBtmFlgExt),
                     Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopSide, beamByBtmPlateOS), topBtmFlgExt));
 
-                topShearTab1 = CreateSlopedCoverPlate(column, sideTopEnd, sideTopStart, sideBtmStart, sideBtmEnd, 
+                coverPlate1 = CreateSlopedCoverPlate(column, sideTopEnd, sideTopStart, sideBtmStart, sideBtmEnd, 
                     new Vector(0, 0, 1), parameters, 
                     data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(topShearTab1, PartCategory.CoverPlate, beamIndex, 0);
+                partIndex.AddPlate(coverPlate1, PartCategory.CoverPlate, beamIndex, 0);
 
                 cpPlateDir = new Vector(0, 0, -1);
                 GeometricPlane otherFlgExt = Tools.GetLocalExtremaPlane(column, cpPlateDir);
@@ -176,10 +176,10 @@ namespace WelriVo
                 sideBtmEnd = Intersection.LineToPlane(Intersection.PlaneToPlane(btmBeamFlgExt,
                     beamByTopPlateIP), otherFlgExt);
 
-                topShearTab2 = CreateSlopedCoverPlate(column, sideTopEnd, sideTopStart, sideBtmStart, sideBtmEnd, 
+                coverPlate2 = CreateSlopedCoverPlate(column, sideTopEnd, sideTopStart, sideBtmStart, sideBtmEnd, 
                     cpPlateDir, parameters, 
                     data.GetPartAttributes(beamIndex, PartCategory.CoverPlate), data.DF_Roof_Cap);
-                partIndex.AddPlate(topShearTab2, PartCategory.CoverPlate, beamIndex, 1);
+                partIndex.AddPlate(coverPlate2, PartCategory.CoverPlate, beamIndex, 1);
             }
 
             workPlaneTool.SetPlane(topCutCS);
@@ -200,7 +200,7 @@ namespace WelriVo
             double chamferTol = Math.Max(0, data.DF_ChamfTol2);
             var castellatedBtm = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0)).Offset(parameters.C3);
 
-            double narrowPiece = Math.Min(parameters.W2, AiscTables.OneInch);
+            double weldHoldback = Math.Min(parameters.W2, AiscTables.OneInch);
             //  ------------------------------------------------------------- \
             Part leftBridgePlate = null;
             if (IsRoofCap)
@@ -224,52 +224,52 @@ namespace WelriVo
                 object leftContPlates = CreateExtContinuationPlates(beamIndex, topFusePlate1, true, true, colFlangeWidth, 
                     camDepth, topTopEdge, btmBtmEdge, 
                     topExtContAttrib, siteBoltTemplate, 
-                    narrowPiece, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge + 
-                    parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
+                    weldHoldback, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge + 
+                    parameters.C1 - parameters.C3 + weldHoldback), createWeld: true, 
                     addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: DiffTopMPB);
                 object rightContPlates = CreateExtContinuationPlates(beamIndex, topFusePlate2, false, true, colFlangeWidth, 
                     camDepth, topTopEdge, btmBtmEdge,
                     topExtContAttrib, siteBoltTemplate, 
-                    narrowPiece, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge +
-                    parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
+                    weldHoldback, weldEndHoldback: -((pitchCount - 1) * btmBtmEdge + topTopEdge +
+                    parameters.C1 - parameters.C3 + weldHoldback), createWeld: true, 
                     addNewPlate: true, heightc: topCamDepth, beam1weldEndHoldback: 0, DragCond: DiffTopMPB);
                 workPlaneTool.RestorePlane();
 
                 leftBridgePlate = CreateBridgePlate(beamIndex, column, true, parameters, bridgeAttributes, data.DF_Chamf, beamTopSide,
                     topWebExt, beamByTopPlateIP, topBtmFlgInt.Offset(-chamferTol), topBtmFlgExt.Offset(-chamferTol),
-                    topShearTab1, topShearTab2, reverseWeldDir: false);
+                    coverPlate1, coverPlate2, reverseWeldDir: false);
                 Part rightBridgePlate = CreateBridgePlate(beamIndex, column, false, parameters, bridgeAttributes, data.DF_Chamf, beamTopSide,
                     btmWebBeamExt, beamByBtmPlateOS, topBtmFlgExt.Offset(-chamferTol), topBtmFlgInt.Offset(-chamferTol),
-                    topShearTab1, topShearTab2, reverseWeldDir: false);
+                    coverPlate1, coverPlate2, reverseWeldDir: false);
             }
             workPlaneTool.SetPlane(bottomCutCS);
             //  ------------------------------------------------------------- \
             var botFusePltAttribute = data.GetPartAttributes(beamIndex, PartCategory.BtmFusePlate);
             var botFuseBoltTemplate =
                 data.GetBoltTemplate(beamIndex, out btmTopEdge, out btmBtmEdge, false, Common.AiscTables.HoleType.Oversize);
-            Part firstPipeShearTab = CreateBottomFusePlate(beam, colFlangeWidth, btmTopEdge, btmBtmEdge, parameters,
+            Part bottomFusePlate = CreateBottomFusePlate(beam, colFlangeWidth, btmTopEdge, btmBtmEdge, parameters,
                 botFusePltAttribute, botFuseBoltTemplate);
-            partIndex.AddPlate(firstPipeShearTab, PartCategory.BtmFusePlate, beamIndex, 0);
+            partIndex.AddPlate(bottomFusePlate, PartCategory.BtmFusePlate, beamIndex, 0);
 
             //  -----------------------------------    -----------------------------------
             var btmExtContAttrib = data.GetPartAttributes(beamIndex, PartCategory.BtmExtContPlate);
-            object leftBtmContPlates = CreateExtContinuationPlates(beamIndex, firstPipeShearTab, true, false, colFlangeWidth, camDepth,
+            object leftBtmContPlates = CreateExtContinuationPlates(beamIndex, bottomFusePlate, true, false, colFlangeWidth, camDepth,
                 topTopEdge, btmBtmEdge, btmExtContAttrib, btmBoltTemplate,
-                narrowPiece, weldEndHoldback: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + narrowPiece), 
+                weldHoldback, weldEndHoldback: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + weldHoldback), 
                 createWeld: true, addNewPlate: true, heightc: btmCamDepth, beam1weldEndHoldback: 0, DragCond: false);
             object rightBtmContPlates = 
-                CreateExtContinuationPlates(beamIndex, firstPipeShearTab, false, false, colFlangeWidth, camDepth,
-                topTopEdge, btmBtmEdge, btmExtContAttrib, btmBoltTemplate, narrowPiece, 
-                weldEndHoldback: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + narrowPiece), createWeld: true, 
+                CreateExtContinuationPlates(beamIndex, bottomFusePlate, false, false, colFlangeWidth, camDepth,
+                topTopEdge, btmBtmEdge, btmExtContAttrib, btmBoltTemplate, weldHoldback, 
+                weldEndHoldback: -((parameters.P - 1) * btmBtmEdge + topTopEdge + parameters.C1 - parameters.C3 + weldHoldback), createWeld: true, 
                 addNewPlate: true, heightc: btmCamDepth, beam1weldEndHoldback: 0, DragCond: false);
             workPlaneTool.RestorePlane();
 
             Part leftButtBridgePlate = CreateBridgePlate(beamIndex, column, true, parameters,
                 bridgeAttributes, data.DF_Chamf, beamBtmSide, topWebExt, beamByTopPlateIP,
-                topBtmFlgExt.Offset(-chamferTol), topBtmFlgInt.Offset(-chamferTol), topShearTab1, topShearTab2, reverseWeldDir: false);
+                topBtmFlgExt.Offset(-chamferTol), topBtmFlgInt.Offset(-chamferTol), coverPlate1, coverPlate2, reverseWeldDir: false);
             Part rightButtBridgePlate = CreateBridgePlate(beamIndex, column, false, parameters,
                 bridgeAttributes, data.DF_Chamf, beamBtmSide, btmWebBeamExt, beamByBtmPlateOS,
-                topBtmFlgInt.Offset(-chamferTol), topBtmFlgExt.Offset(-chamferTol), topShearTab1, topShearTab2, reverseWeldDir: false);
+                topBtmFlgInt.Offset(-chamferTol), topBtmFlgExt.Offset(-chamferTol), coverPlate1, coverPlate2, reverseWeldDir: false);
 
             //  ------------------------ ShearTab 1 -----------------------
             Point temp = 0.5 * new Vector(FlgCorner3 + FlgCorner2);

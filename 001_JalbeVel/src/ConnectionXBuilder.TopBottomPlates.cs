@@ -283,11 +283,11 @@ namespace WelriVo
             Tsg3d.Point endPt4 = new Tsg3d.Point(-(BMparam.C1 - BMparam.C3), -beam1holdbackLineTop, 0);
 
             double moveOutOfBounds = 0;
-            double gussetWeldSize = Math.Min(BMparam.W2, Common.AiscTables.OneInch);
-            startPt1.Translate(gussetWeldSize + moveOutOfBounds, 0, 0);
-            endPt2.Translate(-gussetWeldSize, 0, 0);
-            startPt3.Translate(gussetWeldSize + moveOutOfBounds, 0, 0);
-            endPt4.Translate(-gussetWeldSize, 0, 0);
+            double weldHoldback = Math.Min(BMparam.W2, Common.AiscTables.OneInch);
+            startPt1.Translate(weldHoldback + moveOutOfBounds, 0, 0);
+            endPt2.Translate(-weldHoldback, 0, 0);
+            startPt3.Translate(weldHoldback + moveOutOfBounds, 0, 0);
+            endPt4.Translate(-weldHoldback, 0, 0);
 
             var weldPointsArray1 = new Tsg3d.Point[2] { startPt1, endPt2 };
             var weldPointsArray2 = new Tsg3d.Point[2] { startPt3, endPt4 };
