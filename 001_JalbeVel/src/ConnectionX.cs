@@ -13,15 +13,12 @@ namespace WelriVo
     [PositionType(PositionTypeEnum.COLLISION_PLANE)]
     public class ConnectionX : ConnectionBase
     {
-        private Model _model;
-
         public const string Name = "PridaNix_Conn";
 
         private ConnectionXData Data { get; set; }
 
         public ConnectionX(ConnectionXData data)
         {
-            _model = new Model();
             Data = data;
         }
 

@@ -69,8 +69,6 @@ namespace WelriVo
             GeometricPlane columnPlane1 = Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
             GeometricPlane columnPlane2 = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0));
             GeometricPlane columnPlane3 = Tools.GetLocalExtremaPlane(column, normal);
-            GeometricPlane plate1 = Tools.GetLocalExtremaPlane(coverPlate, new Vector(0, 1, 0));
-            GeometricPlane plate2 = Tools.GetLocalExtremaPlane(coverPlate, new Vector(0, -1, 0));
 
             Point[] hor1 = new Point[] { Tekla.Structures.Geometry3d.Intersection.LineToPlane(new Line(p0,p1), columnPlane1),
                 Tekla.Structures.Geometry3d.Intersection.LineToPlane(new Line(p2,p3), columnPlane1)};

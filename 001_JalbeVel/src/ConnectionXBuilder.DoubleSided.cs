@@ -65,7 +65,6 @@ namespace WelriVo
 			var i4 = Intersection.LineToPlane(new Line(o1.Origin, o1.AxisX), beamPlane4);
 
             var colBeamWidthTop = Distance.PointToPoint(i1, i3);
-            var colBeamWidthBtm = Distance.PointToPoint(i2, i4);
 
             var maxPlane1 = beamPlane1;
 			var maxPlane2 = beamPlane3;
@@ -274,8 +273,6 @@ namespace WelriVo
 			{
 				this.workPlaneTool.RestorePlane();
                 this.workPlaneTool.SetPlane(workPlane1);
-                var primaryPlane1 = Tools.GetLocalExtremaPlane(primary, new Vector(-1, 0, 0));
-				var primaryPlane2 = Tools.GetLocalExtremaPlane(primary, new Vector(1, 0, 0));
 				this.CreateRoofCapPlate(column, beam, true, columnDepth, dist1xOversized, topFuseEdge3, dist1ycShortSlot, dist2ycShortSlot, p, p2, tecp, columnWidth, dist1x, dist1ycOversized, tbt, true, beamIndex, beamPlane1, this.DiffTopMPB);
                 
                 var roofCapPlate = this.partIndex.GetPlate(PartCategory.RoofCapPlate, 0, 0);

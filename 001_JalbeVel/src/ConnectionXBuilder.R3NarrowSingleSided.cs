@@ -25,7 +25,6 @@ namespace WelriVo
 
             //Get column plane without Cover Plate offset
             AABB colAABB = Tools.GetLocalExtrema(column);
-            GeometricPlane colTopPlane = Tools.GetLocalExtremaPlane(column, beamNormal);
 
             double colThickness = colAABB.MaxPoint.Z - colAABB.MinPoint.Z;
 
@@ -42,11 +41,6 @@ namespace WelriVo
                                                                                                  //Determine Bottom Plane
             GeometricPlane beamBottomPlane = Tools.GetLocalExtremaPlane(beam, new Vector(0, -1, 0));
 
-            Point beamEndLocal1 = Intersection.LineToPlane(new Line(colCoord.Origin, colCoord.AxisX), beamTopPlane);
-            Point beamEndLocal2 = Intersection.LineToPlane(new Line(colCoord.Origin, colCoord.AxisX), beamBottomPlane);
-
-            double beamLength = Distance.PointToPoint(beamEndLocal1, beamEndLocal2);
-
 
             //Determine Plate Planes - Will be performed later to avoid conflicts
             GeometricPlane coverPlateTopPlane = beamTopPlane;
@@ -59,7 +53,6 @@ namespace WelriVo
 
             GeometricPlane localBackPlane = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0)).Offset(parameters.C3);
 
-            GeometricPlane colBackPlane = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0));
 
             GeometricPlane colTopFlgPlane = Tools.GetLocalExtremaPlane(column, colTopPlateNormal);
 
@@ -68,9 +61,6 @@ namespace WelriVo
 
             GeometricPlane localBtmFlgPlane = Tools.GetLocalExtremaPlane(column, colBottomPlateNormal);
 
-            //Set Support Pakcing Plane
-            GeometricPlane spPlane = beamTopPlane;
-            GeometricPlane spPlaneBtm = beamBottomPlane;
 
             Point frontColBeamTop = Intersection.LineToPlane(Intersection.PlaneToPlane(beamTopPlane, localColBeamFacePlane),
                 new GeometricPlane(beamCoord.Origin, colCoord.UnitZ()));
@@ -100,7 +90,6 @@ namespace WelriVo
 
             GeometricPlane localSpBtmPlane2 = new GeometricPlane(localColInterBtm, beamNormal).Offset(parameters.C1);
 
-            double colHeight = beamAABB.MaxPoint.Y - beamAABB.MinPoint.Y;
 
 
             Point frontColBtmBeamTop = Intersection.LineToPlane(new Line(frontColBeamTop, beamNormal), localSpBtmPlane2);
@@ -207,13 +196,6 @@ namespace WelriVo
 
             //Create Flange Plate Details
             ConnectionXData.PartAttributes flangeTopParams = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
-
-            double weldHoldback = Math.Min(parameters.W2, AiscTables.OneInch);
-            double chamfTol2 = Math.Max(0, data.DF_ChamfTol2);
-
-
-            double W_FlgGusPlate = weldHoldback;
-            double YHGG = -(((parameters.M - 1) * e5_1) + S3 + parameters.C1 - parameters.C3 + weldHoldback);
 
 
             if (IsRoofCap)

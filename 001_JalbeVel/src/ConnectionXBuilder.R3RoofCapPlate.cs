@@ -17,10 +17,6 @@ namespace WelriVo
 
             var columnAxis = column.GetCoordinateSystem();
             Vector planeX = centerPlane.Normal.Cross(new Vector(1, 0, 0)).GetNormal();
-            Vector planeY = planeX.Cross(centerPlane.Normal).GetNormal();
-            Point originInPlane = Intersection.LineToPlane(
-                new Line(columnAxis.Origin, columnAxis.AxisX),
-                centerPlane);
 
             //
             // Edge Offsets 
@@ -50,7 +46,6 @@ namespace WelriVo
             var bottom = 0.5 * width + param.T1 + WeldSpace;
             var halfWidth = width / 2;
             var centerToEdgeOfColumn_FLANGE = halfWidth + param.W4 + param.T1 + 6.35;            
-            var leftEdge = -centerToEdgeOfColumn_FLANGE;
 
             var right = (M - 1) * spacing + param.Edge2;
 
@@ -59,11 +54,6 @@ namespace WelriVo
             var tf = 0.0;
             column.GetReportProperty("PROFILE.FLANGE_THICKNESS", ref tf);
 
-            var topEdgeOfBeam = -(param.C1 - param.C3); // Only offgauge differential applies for height match
-
-            
-
-            var topEdgeOfCapPlate = -param.C1 + param.C3 - heightc;  //Closer to coupler = further from column
 
             if (has_two_beams)
             {

@@ -38,7 +38,6 @@ namespace WelriVo
 
             // Get column f-to-f width
             var colF2F_box = Tools.GetLocalExtrema(column);
-            var colPlane = Tools.GetLocalExtremaPlane(column, n1);
             var colWidth = colF2F_box.MaxPoint.Z - colF2F_box.MinPoint.Z;
 
             var topUptwd = Tools.IsBeamSlopeUpward(beam, column, 0);
@@ -52,9 +51,6 @@ namespace WelriVo
             var beamF2F_box = Tools.GetLocalExtrema(beam);
             var beamTopPlate = Tools.GetLocalExtremaPlane(beam, new Vector(0, 1, 0));
             var beamBotPlate = Tools.GetLocalExtremaPlane(beam, new Vector(0, -1, 0));
-            var topInt = Intersection.LineToPlane(new Line(columnCoord.Origin, columnCoord.AxisX), beamTopPlate);
-            var botInt = Intersection.LineToPlane(new Line(columnCoord.Origin, columnCoord.AxisX), beamBotPlate);
-            var topDistance = Distance.PointToPoint(topInt, botInt);
 
             var beamTopPlate2 = beamTopPlate;
             var beamBotPlate2 = beamBotPlate;
@@ -71,7 +67,6 @@ namespace WelriVo
             var columnC3plus = Tools.GetLocalExtremaPlane(column, new Vector(1, 0, 0));
 
             var columnC3minus = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0)).Offset(dfData.C3);
-            var colShearPlateC3 = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0));
 
             var colTopPlateC2 = Tools.GetLocalExtremaPlane(column, csSlope);
 
@@ -196,10 +191,6 @@ namespace WelriVo
             var clipTol = stdEdge;
             var clipAttributes = data.GetPartAttributes(beamIndex, PartCategory.TopPlate);
 
-            var weldHoldback = Math.Min(dfData.W2, AiscTables.OneInch);
-            var chipHeight = Math.Max(0.0, data.DF_ChamfTol2);
-            var chipK = weldHoldback;
-            var chipH = -((dfData.M - 1) * overSpacing + clipTol + dfData.C1 - dfData.C3 + weldHoldback);
 
             if (IsRoofCap)
             {

@@ -21,12 +21,6 @@ namespace WelriVo
             var topFusePlate2 = partIndex.GetPlate(PartCategory.TopFusePlate, beamIndex, 1);
             CoordinateSystem Primary_coordinateSystem = column.GetCoordinateSystem();
             Vector normal = centerPlane.Normal.Cross(new Vector(1, 0, 0)).GetNormal();
-            Vector norm1 = normal.Cross(centerPlane.Normal).GetNormal();
-            Point origin = Intersection.LineToPlane(new T3D.Line(Primary_coordinateSystem.Origin, Primary_coordinateSystem.AxisX), centerPlane);
-            double LExtLeft = param.LExtLeft;
-            double WExtLeft = param.WExtLeft;
-            double LExtRight = twin && beam2param != null ? left ? beam2param.LExtLeft : beam2param.LExtRight : 0;
-            double WExtRight = twin && beam2param != null ? left ? beam2param.WExtLeft : beam2param.WExtRight : 0;
             double zOffset = -(0.5 * width + param.T1 + param.C4);
             var P = param.P;
             var BeamP = beam2param.P;
@@ -135,7 +129,6 @@ namespace WelriVo
                 }
                 else
                 {
-                    CoordinateSystem beamCO = beam.GetCoordinateSystem();
                     GeometricPlane gPlane = new GeometricPlane(Primary_coordinateSystem.Origin, Primary_coordinateSystem.AxisY);
                     T3D.Point beamFlangeLocation = Intersection.LineToPlane(new T3D.Line(new T3D.Point(y, zOffset, 0), new T3D.Point(x3, zOffset, 0)), gPlane);
                     if ((N1 > 0 && L1 > 0) || (N2 > 0 && L2 > 0))

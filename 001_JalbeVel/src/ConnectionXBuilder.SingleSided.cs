@@ -58,7 +58,6 @@ namespace WelriVo
 
             Vector dirX = coordSystem.AxisX.X > 0 ? coordSystem.AxisX : -1 * coordSystem.AxisX;
             AABB colMinMax = Tools.GetLocalExtrema(column);            
-            GeometricPlane colSide = Tools.GetLocalExtremaPlane(column, dirX);
 
             double colFlangeWidth = colMinMax.MaxPoint.Z - colMinMax.MinPoint.Z;
             
@@ -70,9 +69,6 @@ namespace WelriVo
             GeometricPlane beamTopSide = Tools.GetLocalExtremaPlane(beam, new Vector(0, 1, 0));
             GeometricPlane beamBtmSide = Tools.GetLocalExtremaPlane(beam, new Vector(0, -1, 0));
 
-            Point topIntersect = Intersection.LineToPlane(new Line(colCoordSys.Origin, colCoordSys.AxisX), beamTopSide);
-            Point btmIntersect = Intersection.LineToPlane(new Line(colCoordSys.Origin, colCoordSys.AxisX), beamBtmSide);
-            double beamWidth1 = Distance.PointToPoint(topIntersect, btmIntersect);
 
             GeometricPlane cpTopPlane = beamTopSide;
             GeometricPlane cpBtmPlane = beamBtmSide;
@@ -198,7 +194,6 @@ namespace WelriVo
             var topExtContAttrib = data.GetPartAttributes(beamIndex, PartCategory.TopExtContPlate);
             var bridgeAttributes = data.GetPartAttributes(beamIndex, PartCategory.BridgePlate);            
             double chamferTol = Math.Max(0, data.DF_ChamfTol2);
-            var castellatedBtm = Tools.GetLocalExtremaPlane(column, new Vector(-1, 0, 0)).Offset(parameters.C3);
 
             double weldHoldback = Math.Min(parameters.W2, AiscTables.OneInch);
             //  ------------------------------------------------------------- \

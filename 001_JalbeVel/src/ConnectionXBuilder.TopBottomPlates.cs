@@ -84,7 +84,6 @@ namespace WelriVo
         private Tsm.Part CreateTopBotPlate(Tsm.Part beam, int beamIndex, bool topPlate, ConnectionXData.Parameters BMparam, ConnectionXData.Parameters BM2param, double width, double depth, double edge, double spacing, ConnectionXData.PartAttributes attributes, Tsm.BoltArray bolt, double heightc, double wExtension, double lExtension, bool DragCond, bool ExtendPlate = false, Tsg3d.CoordinateSystem columnCsys = null, Tsg3d.GeometricPlane beam1Plane = null, Tsg3d.GeometricPlane beam2Plane = null, Tsg3d.Point beam1zero = null, Tsg3d.Point beam2zero = null, Tsm.Beam myBeam = null, Tsm.Beam myColumn = null, Tsg3d.Vector AxisX = null, Tsg3d.CoordinateSystem beamCsys = null, bool slopeupward = false)
         {
             bool IsTwoBeam = beam1 != null && beam2 != null;
-            PartCategory cat = topPlate ? PartCategory.TopPlate : PartCategory.BtmPlate;
 
             double thickness = BMparam.T2;
             var plate = topPlate ? attributes.InitContourPlate(thickness, Tsmp.DepthEnum.FRONT) : attributes.InitContourPlate(thickness, Tsmp.DepthEnum.BEHIND);
