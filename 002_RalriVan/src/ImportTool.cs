@@ -205,14 +205,14 @@ namespace RalriVan
             while (allBeams.MoveNext())
             {
                 var beam = allBeams.Current as Beam;
-                var type = "";
-                beam.GetReportProperty("USER_FIELD_4", ref type);
-                if (beam.Type.ToString() == "COLUMN" && type == "DF")
+                var userField4 = "";
+                beam.GetReportProperty("USER_FIELD_4", ref userField4);
+                if (beam.Type.ToString() == "COLUMN" && userField4 == "DF")
                 {
                     columns.Add(beam);
                 }
 
-                else if (beam.Type.ToString() == "BEAM" && type == "DF")
+                else if (beam.Type.ToString() == "BEAM" && userField4 == "DF")
                 {
                     beams.Add(beam);
                 }
@@ -238,11 +238,11 @@ namespace RalriVan
                         {
                             if (Distance.PointToLineSegment(item.StartPoint, line) < 0.1)
                             {
-                                var primBeam = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.StartPoint) <= 0.1);
-                                if (primBeam != null)
+                                var existingComponent = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.StartPoint) <= 0.1);
+                                if (existingComponent != null)
                                 {
-                                    if (primBeam.PrimBeams.Count < 2)
-                                        primBeam.PrimBeams.Add(item);
+                                    if (existingComponent.PrimBeams.Count < 2)
+                                        existingComponent.PrimBeams.Add(item);
                                 }
                                 else
                                 {
@@ -255,11 +255,11 @@ namespace RalriVan
                             }
                             else if (Distance.PointToLineSegment(item.EndPoint, line) < 0.1)
                             {
-                                var primBeam = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.EndPoint) <= 0.1);
-                                if (primBeam != null)
+                                var existingComponent = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.EndPoint) <= 0.1);
+                                if (existingComponent != null)
                                 {
-                                    if (primBeam.PrimBeams.Count < 2)
-                                        primBeam.PrimBeams.Add(item);
+                                    if (existingComponent.PrimBeams.Count < 2)
+                                        existingComponent.PrimBeams.Add(item);
                                 }
                                 else
                                 {
@@ -290,21 +290,21 @@ namespace RalriVan
                         {
                             if (Distance.PointToLineSegment(item.StartPoint, line) < 0.00001)
                             {
-                                var beam = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.StartPoint) <= 0.00001);
-                                if (beam != null)
+                                var existingComponent = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.StartPoint) <= 0.00001);
+                                if (existingComponent != null)
                                 {
-                                    if (beam.ShearBeams.Count < 2)
-                                        beam.ShearBeams.Add(item);
+                                    if (existingComponent.ShearBeams.Count < 2)
+                                        existingComponent.ShearBeams.Add(item);
                                 }
 
                             }
                             else if (Distance.PointToLineSegment(item.EndPoint, line) < 0.00001)
                             {
-                                var beam = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.EndPoint) <= 0.00001);
-                                if (beam != null)
+                                var existingComponent = virtualComponentInfos.FirstOrDefault(item1 => Distance.PointToPoint(item1.CxnPoint, item.EndPoint) <= 0.00001);
+                                if (existingComponent != null)
                                 {
-                                    if (beam.ShearBeams.Count < 2)
-                                        beam.ShearBeams.Add(item);
+                                    if (existingComponent.ShearBeams.Count < 2)
+                                        existingComponent.ShearBeams.Add(item);
                                 }
 
                             }
@@ -328,18 +328,18 @@ namespace RalriVan
 
                 foreach (var componentWithBeams in componentsWithMultipleBeams)
                 {
-                    var memberSize = componentWithBeams.Members.ColumnSize;
-                    var memberSize1 = item.Column.Profile.ProfileString.ToString();
-                    if (memberSize.Equals(memberSize1))
+                    var columnSize = componentWithBeams.Members.ColumnSize;
+                    var modelColumnSize = item.Column.Profile.ProfileString.ToString();
+                    if (columnSize.Equals(modelColumnSize))
                     {
-                        var flangeBeam = item.PrimBeams.Select(x => x.Profile.ProfileString.ToString()).Distinct().ToList();
-                        var primBeam = componentWithBeams.Beams.Select(x => x.BeamSize.ToString()).Distinct().ToList();
+                        var modelBeamSizes = item.PrimBeams.Select(x => x.Profile.ProfileString.ToString()).Distinct().ToList();
+                        var componentBeamSizes = componentWithBeams.Beams.Select(x => x.BeamSize.ToString()).Distinct().ToList();
 
-                        if (primBeam.Intersect(flangeBeam).Count() == flangeBeam.Count())
+                        if (componentBeamSizes.Intersect(modelBeamSizes).Count() == modelBeamSizes.Count())
                         {
                             matchComponent = componentWithBeams;
 
-                            if (flangeBeam[0] != primBeam[0])
+                            if (modelBeamSizes[0] != componentBeamSizes[0])
                                 item.PrimBeams.Reverse();
 
                             break;
@@ -377,14 +377,14 @@ namespace RalriVan
 
                 foreach (var componentWithBeams in componentsWithOneBeam)
                 {
-                    var memberSize = componentWithBeams.Members.ColumnSize;
-                    var memberSize1 = item.Column.Profile.ProfileString.ToString();
-                    if (memberSize.Equals(memberSize1))
+                    var columnSize = componentWithBeams.Members.ColumnSize;
+                    var modelColumnSize = item.Column.Profile.ProfileString.ToString();
+                    if (columnSize.Equals(modelColumnSize))
                     {
-                        var flangeBeam = item.PrimBeams.Select(x => x.Profile.ProfileString.ToString()).ToList();
-                        var primBeam = componentWithBeams.Beams.Select(x => x.BeamSize.ToString()).ToList();
+                        var modelBeamSizes = item.PrimBeams.Select(x => x.Profile.ProfileString.ToString()).ToList();
+                        var componentBeamSizes = componentWithBeams.Beams.Select(x => x.BeamSize.ToString()).ToList();
 
-                        if (primBeam.Intersect(flangeBeam).Count() == flangeBeam.Count())
+                        if (componentBeamSizes.Intersect(modelBeamSizes).Count() == modelBeamSizes.Count())
                         {
                             matchComponent = componentWithBeams;
                             break;

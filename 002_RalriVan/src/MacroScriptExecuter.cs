@@ -141,11 +141,11 @@ namespace UserMacros {
       var ix = modelling.IndexOf(';');
       var modellingDirectory = ix > 0 ? modelling.Substring(0, ix) : modelling;
 
-      const string macroDir = @"hidden\dftemp.cs";
+      const string macroFile = @"hidden\dftemp.cs";
 
       var script = GetScript(attributeSet);
 
-      var fileName = Path.Combine(modellingDirectory, "modeling", macroDir);
+      var fileName = Path.Combine(modellingDirectory, "modeling", macroFile);
       var directoryName = Path.GetDirectoryName(fileName);
       if (!Directory.Exists(directoryName))
       {
@@ -153,7 +153,7 @@ namespace UserMacros {
       }
       File.WriteAllText(fileName, script);
 
-      if (Operation.RunMacro(macroDir))
+      if (Operation.RunMacro(macroFile))
       {
         while (Operation.IsMacroRunning())
         {
@@ -205,7 +205,7 @@ namespace UserMacros {
           if (names.Contains(parameterName))
           {
             var value = attributeSet.GetValue(parameterName);
-            sb.AppendLine(GetScripLine(parameterName, value));
+            sb.AppendLine(GetScriptLine(parameterName, value));
           }
         }
       }
@@ -215,7 +215,7 @@ namespace UserMacros {
       return sb.ToString();
     }
 
-    private static string GetScripLine(string name, object value)
+    private static string GetScriptLine(string name, object value)
     {
       var stringValue = value is double
               ? new Distance((double)value).ToString(NumberFormatInfo.InvariantInfo).Replace(@"""", @"\""")
