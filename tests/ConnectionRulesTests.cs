@@ -17,16 +17,11 @@ namespace PridaNix.Tests
         [InlineData(AiscTables.HoleType.ShortSlot, 22.225, 23.8125, 28.575)]
         [InlineData(AiscTables.HoleType.LongSlot, 22.225, 23.8125, 55.5625)]
         [InlineData(AiscTables.HoleType.LongSlot, 31.75, 34.925, 79.375)]
+        [InlineData(AiscTables.HoleType.LongSlotParallelToEdge, 22.225, 23.8125, 55.5625)]
         public void HoleSizesFollowAiscTableJ33(AiscTables.HoleType holeType, double bolt, double hole, double slot)
         {
             Assert.Equal(hole, AiscTables.GetHoleSize(holeType, bolt, out var slotLength), 6);
             Assert.Equal(slot, slotLength, 6);
-        }
-
-        [Fact]
-        public void HoleSizeOfASlotParallelToTheEdgeIsNotInTheTable()
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => AiscTables.GetHoleSize(AiscTables.HoleType.LongSlotParallelToEdge, 22.225, out _));
         }
 
         // The plug-in's data as Tekla hands it over for a connection with these attributes (others undefined).
@@ -92,6 +87,19 @@ namespace PridaNix.Tests
             Assert.True(Tools.IsBeamSlopeUpward(level, column));
             Assert.True(Tools.IsBeamSlopeUpward(up, column));
             Assert.False(Tools.IsBeamSlopeUpward(down, column));
+        }
+
+        [Fact]
+        public void ABeamSquareToARotatedColumnIsNormalToIt()
+        {
+            var model = new TestModel();
+            var column = model.AddColumn("W14X90", 0, 0);
+            column.Position.RotationOffset = 30;
+            column.Modify();
+            var angle = 120 * Math.PI / 180;
+            var beam = model.AddBeam("W24X76", new Point(0, 0, 3600), new Point(6000 * Math.Cos(angle), 6000 * Math.Sin(angle), 3600));
+
+            Assert.True(Tools.IsBeamNormaltoColumn(beam, column, new Vector(Math.Cos(angle), Math.Sin(angle), 0), 0, 0));
         }
     }
 }

@@ -91,11 +91,14 @@ namespace PridaNix.Tests
         [Fact]
         public void RoofCapReplacesTheTopContinuationPlates()
         {
-            var created = Run(Connection(column, new[] { Beam(6000, 0) }, ("DF_Conn_Type", 0), ("DF_Roof_Cap", 1), ("DF_B1_T6", 15.875)));
+            var created = Run(Connection(column, new[] { Beam(6000, 0), Beam(0, -6000, 0, "W16X40") }, ("DF_Conn_Type", 0), ("DF_Roof_Cap", 1), ("DF_B1_T6", 15.875)));
             var withoutCap = Run(Connection(model.AddColumn("W14X90", 20000, 0),
                 new[] { model.AddBeam("W24X76", new Point(20000, 0, 3600), new Point(26000, 0, 3600)) }, ("DF_Conn_Type", 0)));
 
-            Assert.Equal("PL15.875", Assert.Single(created.OfType<ContourPlate>(), p => p.Name == "CONT PLATE").Profile.ProfileString);
+            var cap = Assert.Single(created.OfType<ContourPlate>(), p => p.Name == "CONT PLATE");
+            Assert.Equal("PL15.875", cap.Profile.ProfileString);
+            // The side beam's shear tab reaches up to the cap plate.
+            Assert.Contains(Parts(created, "SHEAR TAB"), p => Math.Abs(p.GetSolid().MaximumPoint.Z - cap.GetSolid().MinimumPoint.Z) < 0.01);
             Assert.Equal(2, Parts(created, "CONT PLATE").OfType<Beam>().Count());
             Assert.Equal(4, Parts(withoutCap, "CONT PLATE").OfType<Beam>().Count());
             Assert.Single(created.OfType<Fitting>(), f => f.Father.Identifier.ID == column.Identifier.ID);
@@ -115,6 +118,9 @@ namespace PridaNix.Tests
             Assert.Equal(2 * Parts(plain, "CONT PLATE").Count, Parts(sloped, "CONT PLATE").Count);
             var bent = Build(600, ("DF_Bent_Ext_Plate", 1));
             Assert.Equal(4, bent.OfType<BentPlate>().Count());
+            // Plate extensions from both ends that meet leave no notch between them.
+            var extended = Build(0, ("DF_B1_P", 5), ("DF_B2_P", 2), ("DF_B1_LExtLeft", 380.0), ("DF_B2_LExtLeft", 400.0), ("DF_B1_WExtLeft", 50.0), ("DF_B2_WExtLeft", 50.0));
+            Assert.Equal(4, Assert.Single(extended.OfType<ContourPlate>(), p => p.Name == "CONT PLATE").Contour.ContourPoints.Count);
         }
 
         [Fact]

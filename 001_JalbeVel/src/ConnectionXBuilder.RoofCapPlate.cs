@@ -240,16 +240,16 @@ namespace WelriVo
                 param.C1 + param.C2,
                 P - 1,
                 spacing);
-            overSizeBolt.Hole1 = behind;
-            overSizeBolt.Hole2 = !behind;
-            overSizeBolt.Position.Rotation = Position.RotationEnum.FRONT;
+            oversizeBoltGroup.Hole1 = behind;
+            oversizeBoltGroup.Hole2 = !behind;
+            oversizeBoltGroup.Position.Rotation = Position.RotationEnum.FRONT;
             InsertBolt(oversizeBoltGroup, topFusePlate1, plateNew, point1, point2, edge, spacing1, 0.0, null);
             var y1 = -(0.5 * width + param.T1 + param.C5);
             var point3 = new Point(num1, y1, z);
             var point4 = new Point(x5, y1, z);
-            overSizeBolt.Hole1 = behind;
-            overSizeBolt.Hole2 = !behind;
-            overSizeBolt.Position.Rotation = Position.RotationEnum.FRONT;
+            oversizeBoltGroup.Hole1 = behind;
+            oversizeBoltGroup.Hole2 = !behind;
+            oversizeBoltGroup.Position.Rotation = Position.RotationEnum.FRONT;
             InsertBolt(oversizeBoltGroup, topFusePlate2, plateNew, point3, point4, edge, spacing1, 0.0, null);
             return plateNew;
         }

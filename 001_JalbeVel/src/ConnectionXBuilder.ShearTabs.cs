@@ -50,7 +50,7 @@ namespace WelriVo
             var p_top_ext = partIndex.GetPlate(
                     PartCategory.TopExtContPlate,
                     0,
-                    beamIndex == 2 ? 0 : 1);
+                    beamIndex == 2 ? 0 : 1) ?? partIndex.GetPlate(PartCategory.RoofCapPlate, 0);
 
             p_top_ext = p_top_ext.GetSolid() == null
                 ? p_top_ext_ext
@@ -313,8 +313,8 @@ namespace WelriVo
                 var PInter_P_5s = Intersection.LineToPlane(new Line(P_5s, new Vector(1, 0, 0)), columnFace);
                 var PInter_P_4s = Intersection.LineToPlane(new Line(P_4s, new Vector(1, 0, 0)), columnFace);
 
-                p.Contour.AddContourPoint(new ContourPoint(PInter_P_5s != null ? PInter_P_5s : new Point(0, P_zf, z_beam), new Chamfer()));
-                p.Contour.AddContourPoint(new ContourPoint(PInter_P_4s != null ? PInter_P_4s : new Point(0, P_y, z_beam), new Chamfer()));
+                p.Contour.AddContourPoint(new ContourPoint(PInter_P_5s != null ? PInter_P_5s : new Point(0, P_y, z_beam), new Chamfer()));
+                p.Contour.AddContourPoint(new ContourPoint(PInter_P_4s != null ? PInter_P_4s : new Point(0, -P_y, z_beam), new Chamfer()));
             }
 
             p.Insert();
@@ -457,8 +457,8 @@ namespace WelriVo
                 var PInter_P_5s = Intersection.LineToPlane(new Line(P_5s, new Vector(1, 0, 0)), columnFace);
                 var PInter_P_4s = Intersection.LineToPlane(new Line(P_4s, new Vector(1, 0, 0)), columnFace);
 
-                p.Contour.AddContourPoint(new ContourPoint(PInter_P_5s != null ? PInter_P_5s : new Point(0, P_zf, z_beam), new Chamfer()));
-                p.Contour.AddContourPoint(new ContourPoint(PInter_P_4s != null ? PInter_P_4s : new Point(0, P_y, z_beam), new Chamfer()));
+                p.Contour.AddContourPoint(new ContourPoint(PInter_P_5s != null ? PInter_P_5s : new Point(0, P_y, z_beam), new Chamfer()));
+                p.Contour.AddContourPoint(new ContourPoint(PInter_P_4s != null ? PInter_P_4s : new Point(0, -P_y, z_beam), new Chamfer()));
             }
 
             p.Insert();

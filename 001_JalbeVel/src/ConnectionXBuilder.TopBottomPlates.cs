@@ -46,7 +46,7 @@ namespace WelriVo
                 cont.AddContourPoint(new Tsm.ContourPoint(new Tsg3d.Point(beam2extStartPt, beam1extTopPt, 0), new Tsm.Chamfer()));
                 cont.AddContourPoint(new Tsm.ContourPoint(new Tsg3d.Point(beam2extStartPt, beam2extTopPt, 0), new Tsm.Chamfer()));
 
-                if (beam2ext < edgeAvoidPt)
+                if (extStartPt < extEndPt1)
                 {
                     cont.AddContourPoint(new Tsm.ContourPoint(new Tsg3d.Point(extStartPt, beam2extTopPt, 0), new Tsm.Chamfer()));
                     cont.AddContourPoint(new Tsm.ContourPoint(new Tsg3d.Point(extStartPt, beam1extBotPt, 0), new Tsm.Chamfer(holdbackAvoid, holdbackAvoid, Tsm.Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));

@@ -162,7 +162,7 @@ namespace WelriVo
                 weld.MainObject = weldTo;
                 weld.SecondaryObject = weldFrom;
                 weld.AngleAbove = angleabove;
-                weld.Insert();
+                return weld.Insert();
             }
             return false;
         }

@@ -56,6 +56,7 @@ public static class AiscTables
             case HoleType.ShortSlot:
                 return GetTableJ33ShortSlot(boltDiameter, out slotLength);
             case HoleType.LongSlot:
+            case HoleType.LongSlotParallelToEdge:
                 return GetTableJ33LongSlot(boltDiameter, out slotLength); ;
             default:
                 throw new ArgumentOutOfRangeException(nameof(holeType), holeType, null);

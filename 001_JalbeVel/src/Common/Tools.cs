@@ -61,7 +61,7 @@ namespace WelriVo.Common
         public static bool IsBeamNormaltoColumn(Beam beam, Beam column, Vector normal, double beamOffset, double columnOffset)
         {
             var slope = GetBeamSlopeToColumn(beam, column, normal, beamOffset, columnOffset);
-            return slope == 0;
+            return Math.Abs(slope) < .0000000001;
         }
 
         public static bool IsBeamPerptoColumn(Beam beam, Beam column, Vector normal, double beamOffset, double columnOffset)
