@@ -89,8 +89,34 @@ namespace PridaNix.Tests
 
                 Assert.Equal("1 components (xml) read. 1 of 1 applied OK in model and 0 with member size warnings. 0 had error. 1 New components successfully inserted in model.",
                     form.Controls.Find("statusLabel", true)[0].Text);
+
+                // A report that cannot be written fails the import.
+                var log = Path.Combine(model.Folder, "PridaNixXML.log");
+                File.Delete(log);
+                Directory.CreateDirectory(log);
+                ((Button)form.Controls.Find("importButton", true)[0]).PerformClick();
+                do Application.DoEvents(); while (!form.Enabled);
+
+                Assert.StartsWith("Import failed due following reason: ", form.Controls.Find("statusLabel", true)[0].Text);
+                Assert.False(form.Controls.Find("showReportButton", true)[0].Enabled);
             }
             Assert.Equal(column.Identifier.ID, model.Objects<Connection>().Single(c => c.Code == "C1").GetPrimaryObject().Identifier.ID);
+        }
+
+        [Fact]
+        public void ABeamInARotatedColumnsPlaneIsConnected()
+        {
+            var model = new TestModel();
+            var column = model.AddColumn("W14X90", 0, 0);
+            column.Position.RotationOffset = 35;
+            column.Modify();
+            var angle = 35 * Math.PI / 180;
+            model.AddBeam("W18X50", new Point(0, 0, 3600), new Point(6000 * Math.Cos(angle), 6000 * Math.Sin(angle), 3600));
+
+            var result = new ImportTool().ImportFile(XmlFile(model, Component("C1", "W14X90", "W18X50")), out _);
+
+            Assert.Equal(1, result.NewCount);
+            Assert.Equal(column.Identifier.ID, model.Objects<Connection>().Single().GetPrimaryObject().Identifier.ID);
         }
 
         [Fact]

@@ -233,7 +233,7 @@ namespace RalriVan
                         var columnCs = column.GetCoordinateSystem();
                         var beamCs = item.GetCoordinateSystem();
                         var cross = columnCs.AxisY.Cross(beamCs.AxisX);
-                        var inPlane = cross.Z == 0;
+                        var inPlane = Math.Abs(cross.Z) < 0.00001;
                         if (inPlane)
                         {
                             if (Distance.PointToLineSegment(item.StartPoint, line) < 0.1)
@@ -284,7 +284,7 @@ namespace RalriVan
                         var columnCs = column.GetCoordinateSystem();
                         var beamCs = item.GetCoordinateSystem();
                         var cross = columnCs.AxisY.Cross(beamCs.AxisX);
-                        var inPlane = cross.Z == 0;
+                        var inPlane = Math.Abs(cross.Z) < 0.00001;
                         if (!inPlane)
 
                         {

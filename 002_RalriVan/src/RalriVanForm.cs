@@ -74,8 +74,8 @@ namespace RalriVan
         (o, args) =>
         {
           this.Enabled = true;
-          this.statusLabel.Text = statusText;
-          this.showReportButton.Enabled = true;
+          this.statusLabel.Text = args.Error != null ? "Import failed due following reason: " + args.Error.Message : statusText;
+          this.showReportButton.Enabled = args.Error == null;
           progressBar.Close();
           progressBar.Dispose();
         };
