@@ -224,7 +224,6 @@ namespace WelriVo
             }
             //Over sized bolt holes in plate
             var oversizeBoltGroup = overSizeBolt.Clone();
-            oversizeBoltGroup.Hole1 = true;
             var plateNew = partIndex.GetPlate(PartCategory.RoofCapPlate, 0);
             var firstPoint = new Point((P - 1) * spacing + edge, zOffset, 0.0);
             double num1 = -(param.C1 + param.C2 + (M - 1) * spacing + edge);
@@ -247,9 +246,6 @@ namespace WelriVo
             var y1 = -(0.5 * width + param.T1 + param.C5);
             var point3 = new Point(num1, y1, z);
             var point4 = new Point(x5, y1, z);
-            oversizeBoltGroup.Hole1 = behind;
-            oversizeBoltGroup.Hole2 = !behind;
-            oversizeBoltGroup.Position.Rotation = Position.RotationEnum.FRONT;
             InsertBolt(oversizeBoltGroup, topFusePlate2, plateNew, point3, point4, edge, spacing1, 0.0, null);
             return plateNew;
         }
